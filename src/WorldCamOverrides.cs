@@ -1,5 +1,6 @@
 using UnityEngine;
 using GALBEVIA.BullRide;
+using Lib.UnityUtils;
 
 /// <summary>
 /// Applies the override once on Start, then removes itself; FollowCam keeps the value.

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using SimpleJSON;
 using Lib;
+using Debug = UnityEngine.Debug;
 
 namespace App
 {

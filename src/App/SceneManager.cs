@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Lib;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
 namespace App

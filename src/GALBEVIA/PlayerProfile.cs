@@ -321,7 +321,7 @@ namespace GALBEVIA
 			TimeSpan span = DateTime.Now - lastSyncTime;
 			
 			// ask the game config how long an energy fill takes
-			TimeSpan refillPeriod = TimeSpan.FromSeconds(GameConfig.EnergyRefillMinutes);
+			TimeSpan refillPeriod = TimeSpan.FromMinutes(GameConfig.EnergyRefillMinutes);
 			
 			// return the difference
 			return refillPeriod - span;
@@ -343,7 +343,7 @@ namespace GALBEVIA
 			bool energyUpdated = false;
 			
 			// constant refill period
-			TimeSpan refillPeriod = TimeSpan.FromSeconds(GameConfig.EnergyRefillMinutes);
+			TimeSpan refillPeriod = TimeSpan.FromMinutes(GameConfig.EnergyRefillMinutes);
 			
 			// start by getting the current time from on or off
 			TimeSpan timeUntilNextEnergy = GetTimeUntilNextEnergy();

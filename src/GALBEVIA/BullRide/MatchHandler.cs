@@ -347,6 +347,8 @@ namespace GALBEVIA.BullRide {
       // timeScalar spaces grants further apart.
       scoreGrantTimer = bullAI.timeBetweenScoreGrants / (bullAI.timeScalar) * rider.GetStyle();
       Debug.Log("Score Grant Timer: " + scoreGrantTimer);
+      // The angus tutorial rides start the clock from their pop-ups instead.
+      if (!(bullID == "angus" && ((round == 1 && !PlayerProfile.gripTutorialComplete) || (round == 2 && !PlayerProfile.spurTutorialComplete)))) HUD.gameTimer.StartTimer();
     }
     void RideUpdate() {
       if(TimerScript.timerActive){

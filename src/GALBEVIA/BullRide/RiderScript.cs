@@ -1,4 +1,5 @@
 using UnityEngine;
+using Lib.UnityUtils;
 
 namespace GALBEVIA.BullRide
 {

@@ -1,13 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using GALBEVIA.BullRide;
-using GALBEVIA.BackEnd;
 using App;
 using Lib.UnityUtils;
-using Ext;
 using GALBEVIA.FrontEnd;
-using MyMiniJSON;
-using TangyNet;
 
 namespace GALBEVIA.FrontEnd
 {

@@ -20,6 +20,14 @@ namespace Lib.UnityUtils
         public Vector3 min = new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
         public Vector3 max = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
 
+        // Highest y followed; set per venue by WorldCamOverrides.
+        public static float maxYOverride = float.MaxValue;
+
+        public void MakeTarget(GameObject newTarget)
+        {
+            target = newTarget;
+        }
+
         /// <summary>
         /// Runs in LateUpdate so the target has finished moving this frame; target must not be null
         /// when any axis is tracked.
@@ -54,6 +62,10 @@ namespace Lib.UnityUtils
                 else if (newPosition.y > max.y)
                 {
                     newPosition.y = max.y;
+                }
+                if (newPosition.y > maxYOverride)
+                {
+                    newPosition.y = maxYOverride;
                 }
             }
             else

@@ -1,0 +1,29 @@
+// Stand-in for Spine-Unity's SkeletonAnimation: the component that builds a skeleton and state from its asset and plays it each frame.
+using UnityEngine;
+
+namespace Spine {
+    public class SkeletonAnimation : MonoBehaviour {
+        public SkeletonDataAsset skeletonDataAsset;
+        public float timeScale = 1f;
+
+        /// <summary>
+        /// Built in Awake from skeletonDataAsset; both stay null without an asset.
+        /// </summary>
+        public Skeleton skeleton;
+        public AnimationState state;
+
+        private void Awake () {
+            if (skeletonDataAsset == null)
+                return;
+            skeleton = new Skeleton();
+            state = new AnimationState(skeletonDataAsset.GetSkeletonData(false));
+        }
+
+        private void Update () {
+            if (state == null)
+                return;
+            state.Update(Time.deltaTime * timeScale);
+            state.Apply(skeleton);
+        }
+    }
+}

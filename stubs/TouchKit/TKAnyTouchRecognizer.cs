@@ -1,0 +1,25 @@
+// Stand-in for TouchKit's TKAnyTouchRecognizer: takes every touch that starts inside its rect (CurrencyBar uses one to catch touches).
+using UnityEngine;
+
+public class TKAnyTouchRecognizer : TKAbstractGestureRecognizer
+{
+	private int _touchCount;
+
+	public TKAnyTouchRecognizer(TKRect frame)
+	{
+		boundaryFrame = frame;
+	}
+
+	internal override void touchBegan(int fingerId, Vector2 position, float time)
+	{
+		_touchCount++;
+		state = TKGestureRecognizerState.Began;
+	}
+
+	internal override void touchEnded(int fingerId, Vector2 position, float time, bool canceled)
+	{
+		_touchCount--;
+		if (_touchCount == 0)
+			state = TKGestureRecognizerState.FailedOrEnded;
+	}
+}
