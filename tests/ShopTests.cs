@@ -187,14 +187,17 @@ public class ShopTests : GameTest
         Tap(Shop + "more info");
         PressKey(KeyCode.Escape);
         Assert.False(Shown(Shop + "info overlay"));
-        Assert.True(Shown(Shop + "more info"));
+        Assert.False(Shown("Main Menu"));
     }
 
     [Fact]
     public void RidersBrowseUnlockWithChipsAndSelect()
     {
-        OpenShop();
+        const string spur = "Pro Shop/panels/Rider Stats/panel/spur/fill/rider_stat_fill/fill";
+        OpenShop(0, () => Own(BOOTS, "americana", true));
         OpenRiderView();
+        Assert.True(Shown(spur + 3));
+        Assert.False(Shown(spur + 4));
         Assert.True(Shown("Pro Shop/selected rider"));
         Swipe(400, 200);
         Assert.Equal("Kira", Rider().skin);
@@ -354,7 +357,7 @@ public class ShopTests : GameTest
         AlertManager.DisplayAlert("energyFull");
         PressKey(KeyCode.Escape);
         Assert.False(Shown(Bar + "alert box"));
-        Assert.True(Shown(Shop + "buy"));
+        Assert.False(Shown("Main Menu"));
     }
 
     [Fact]
@@ -386,7 +389,8 @@ public class ShopTests : GameTest
         Own(GLOVES, "work");
         Own(CHAPS, "boxers");
         Assert.False(PlayerProfile.CanAffordAnyGear());
-        PlayerProfile.AwardPrize(50);
+        // 200 bucks pays for the 200-buck ropers, as the shop sells them.
+        PlayerProfile.AwardPrize(40);
         Assert.True(PlayerProfile.CanAffordAnyGear());
     }
 

@@ -64,7 +64,10 @@ namespace Host
             asset.skeletonData = data;
 
             GameObject bull = EngineHost.CreatePrefab("Idle Bulls/" + bullID);
-            bull.AddComponent<SkeletonAnimation>().skeletonDataAsset = asset;
+            SkeletonAnimation animation = bull.AddComponent<SkeletonAnimation>();
+            animation.skeletonDataAsset = asset;
+            animation.animationName = "idle";
+            animation.loop = true;
             bull.AddComponent<BullIdleAI>();
         }
     }

@@ -93,14 +93,14 @@ namespace GALBEVIA
 		}
 
 		/// <summary>
-		/// Gear of the category whose cost is below amount, in shop order.
+		/// Gear of the category that amount pays for (cost up to amount, as the shop sells it), in shop order.
 		/// </summary>
 		public static List<GearInfo> GetGearThatCostsLessThan(int amount, Category category)
 		{
 			List<GearInfo> result = new List<GearInfo>();
 			foreach (GearInfo info in GetGear(category))
 			{
-				if (info.cost < amount)
+				if (info.cost <= amount)
 				{
 					result.Add(info);
 				}

@@ -5,6 +5,11 @@ namespace Spine {
     public class SkeletonAnimation : MonoBehaviour {
         public SkeletonDataAsset skeletonDataAsset;
         public float timeScale = 1f;
+        /// <summary>
+        /// The animation the inspector sets to play from the start (none when empty).
+        /// </summary>
+        public string animationName;
+        public bool loop;
 
         /// <summary>
         /// Built in Awake from skeletonDataAsset; both stay null without an asset.
@@ -17,6 +22,8 @@ namespace Spine {
                 return;
             skeleton = new Skeleton();
             state = new AnimationState(skeletonDataAsset.GetSkeletonData(false));
+            if (!string.IsNullOrEmpty(animationName))
+                state.SetAnimation(0, animationName, loop);
         }
 
         private void Update () {
