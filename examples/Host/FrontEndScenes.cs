@@ -360,8 +360,8 @@ namespace Host
 
             bar.ScreenDim = Scenes.MakeSprite("screen dim", t, 0, -320, -3).AddComponent<ScreenBG>();
             bar.AlertBoxObj = BuildAlertBox(t);
-            bar.CoinStore = BuildCoinStore(t);
-            bar.CashStore = BuildCashStore(t);
+            bar.CoinStore = BuildStore<IAPCoinStore>("coin store", t);
+            bar.CashStore = BuildStore<IAPCashStore>("cash store", t);
             return bar;
         }
 
@@ -380,20 +380,9 @@ namespace Host
             return box;
         }
 
-        static IAPCoinStore BuildCoinStore(Transform bar)
+        static T BuildStore<T>(string name, Transform bar) where T : IAPStore
         {
-            IAPCoinStore store = Scenes.MakeSprite("coin store", bar, 0, -320, -6).AddComponent<IAPCoinStore>();
-            Transform t = store.transform;
-            store.CloseBtn = Scenes.MakeButton("close", t, 300, 170, 70, 70, -0.1f);
-            store.SmallPackBtn = Scenes.MakeButton("small", t, -220, -20, 200, 160, -0.1f);
-            store.MediumPackBtn = Scenes.MakeButton("medium", t, 0, -20, 200, 160, -0.1f);
-            store.LargePackBtn = Scenes.MakeButton("large", t, 220, -20, 200, 160, -0.1f);
-            return store;
-        }
-
-        static IAPCashStore BuildCashStore(Transform bar)
-        {
-            IAPCashStore store = Scenes.MakeSprite("cash store", bar, 0, -320, -6).AddComponent<IAPCashStore>();
+            T store = Scenes.MakeSprite(name, bar, 0, -320, -6).AddComponent<T>();
             Transform t = store.transform;
             store.CloseBtn = Scenes.MakeButton("close", t, 300, 170, 70, 70, -0.1f);
             store.SmallPackBtn = Scenes.MakeButton("small", t, -220, -20, 200, 160, -0.1f);
