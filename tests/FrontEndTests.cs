@@ -80,15 +80,16 @@ public class FrontEndTests : GameTest
         }));
     }
 
-    // O open, L locked, per bull: the locked sign, the hidden name and the black idle bull agree.
+    // O open, L locked, per bull: the locked sign, the hidden name and the stopped black idle bull agree.
     static string BullStates()
     {
         List<string> states = new List<string>();
         foreach (Transform d in Find(BS + "Descriptions Layer").transform)
         {
             bool locked = d.Find("locked").gameObject.activeSelf;
-            Spine.Skeleton skeleton = Find(BS + "Bulls Layer/" + d.name + "/Bull Holder/" + d.name).GetComponent<Spine.SkeletonAnimation>().skeleton;
-            Assert.Equal(locked, skeleton.r + skeleton.g + skeleton.b == 0);
+            Spine.SkeletonAnimation bull = Find(BS + "Bulls Layer/" + d.name + "/Bull Holder/" + d.name).GetComponent<Spine.SkeletonAnimation>();
+            Assert.Equal(locked, bull.skeleton.r + bull.skeleton.g + bull.skeleton.b == 0);
+            Assert.Equal(locked, bull.state.GetCurrent(0) == null);
             Assert.Equal(locked, !Shown(BS + "Names Layer/" + d.name));
             states.Add(locked ? "L" : "O");
         }
@@ -171,19 +172,17 @@ public class FrontEndTests : GameTest
 
     [Theory]
     // Enough points, but the previous event has an unscored match.
-    [InlineData("rock_bar/angus=30000 rock_bar/bullzeye=30000", "N L L L L L L")]
+    [InlineData("rock_bar/angus=30000 rock_bar/bullzeye=30000", "N L L L L L L", 2, "")]
     // Previous event complete, 712.5 points of 1000: 287.5 rounded up.
     [InlineData("rock_bar/angus=15000 rock_bar/bullzeye=15000 rock_bar/mississippi=11250 " +
-        "red_cliffs_ranch/rango=10000 red_cliffs_ranch/bullzeye=10000 red_cliffs_ranch/smackdown=10000", "N N L288 L L L L")]
-    public void EventSelect_EventIsLockedUnlockableOrNormal(string scores, string states)
+        "red_cliffs_ranch/rango=10000 red_cliffs_ranch/bullzeye=10000 red_cliffs_ranch/smackdown=10000",
+        "N N L288 L L L L", 3, "EARN <color=#d34752>288</color> MORE POINTS\nTO UNLOCK")]
+    public void EventSelect_EventIsLockedUnlockableOrNormal(string scores, string states, int slot, string requirement)
     {
         NewProfile(scores);
         Open("Event Select");
         Assert.Equal(states, SignStates());
-        if (states.Contains("L288"))
-        {
-            Assert.Equal("EARN <color=#d34752>288</color> MORE POINTS\nTO UNLOCK", SignText(3, "sign_locked/rank_requirement"));
-        }
+        Assert.Equal(requirement, SignText(slot, "sign_locked/rank_requirement"));
     }
 
     [Fact]
@@ -261,20 +260,19 @@ public class FrontEndTests : GameTest
 
     [Theory]
     // A beaten bull after an unbeaten one is locked too; the screen starts on the first bull.
-    [InlineData("rock_bar/bullzeye=9000", "O L L", "angus")]
+    [InlineData("rock_bar/bullzeye=9000", "O L L", "angus", null)]
     // All beaten: none locked, the screen starts on the last bull; whole scores show no decimals.
-    [InlineData("rock_bar/angus=9000 rock_bar/bullzeye=100 rock_bar/mississippi=12345", "O O O", "mississippi")]
-    public void BullSelect_BullsAfterTheFirstUnbeatenAreLocked(string scores, string states, string start)
+    [InlineData("rock_bar/angus=9000 rock_bar/bullzeye=100 rock_bar/mississippi=12345", "O O O", "mississippi",
+        "BEST: <color=#fdebc4>90 / 300</color>")]
+    public void BullSelect_BullsAfterTheFirstUnbeatenAreLocked(string scores, string states, string start, string angusBest)
     {
         NewProfile(scores, lastBull: "kiss");
         Open("Bull Select");
         Assert.Equal(states, BullStates());
         Assert.Equal(start, Centred(BS + "Bulls Layer"));
         Assert.True(Enabled(BS + "ride"));
-        if (states == "O O O")
-        {
-            Assert.Equal("BEST: <color=#fdebc4>90 / 300</color>", Text(BS + "Descriptions Layer/angus/score"));
-        }
+        string best = BS + "Descriptions Layer/angus/score";
+        Assert.Equal(angusBest, Shown(best) ? Text(best) : null);
     }
 
     [Fact]
@@ -394,8 +392,15 @@ public class FrontEndTests : GameTest
         Assert.False(Shown(BS + "CurrencyBar/alert box"));
         Assert.True(Shown("Bull Select"));
 
+        bool ran = false;
+        GameObject gone = new GameObject("gone");
+        DeviceBackButtonEventManager.Subscribe(gone, () => ran = true);
+        UnityEngine.Object.Destroy(gone);
+        Frames(1);
+
         PressKey(KeyCode.Escape);
         Settle();
+        Assert.False(ran);
         Assert.True(Shown("Event Select"));
         Assert.False(Shown("Bull Select"));
 

@@ -36,6 +36,16 @@ public class RideTests : GameTest, IDisposable
         return e == null ? "" : e.Animation.Name;
     }
 
+    static string Snap()
+    {
+        GameObject mh = GameObject.Find("MatchHandler");
+        return (mh ? State("MatchHandler") : "-") + " rider=" + (GameObject.Find("Rider") ? State("Rider") : "-")
+            + " bull=" + (mh && mh.GetComponent<MatchHandler>().bull ? BullAnim() : "-") + " ts=" + Time.timeScale
+            + " tut=" + (GameObject.Find("Tutorial Popup") ? Text("Tutorial Popup/text") : "-")
+            + " jumbo=" + (GameObject.Find("Jumbotron") ? Text("Jumbotron/round") + "|" + Text("Jumbotron/result") + "|" + Text("Jumbotron/hint") : "-")
+            + " scenes=" + string.Join(",", new[] { "Bull Select", "Bull Ride", "HUD", "Environment", "Event Select" }.Where(n => GameObject.Find(n) != null));
+    }
+
     [Fact]
     public void Explore()
     {
@@ -44,13 +54,24 @@ public class RideTests : GameTest, IDisposable
         Tap("Event Select/select");
         Frames(30);
         Tap("Bull Select/ride");
-        for (int i = 0; i < 900; i++)
+        string last = "";
+        object lastEntry = null; bool tutLast = false;
+        for (int i = 0; i < 3000; i++)
         {
+            bool tut = GameObject.Find("Tutorial Popup") != null;
+            bool hasBull = GameObject.Find("MatchHandler") && Find("MatchHandler").GetComponent<MatchHandler>().bull;
+            object entry = hasBull ? Find("MatchHandler").GetComponent<MatchHandler>().bull.GetComponent<SkeletonAnimation>().state.GetCurrent(0) : null;
+            bool buck = hasBull && BullAnim().StartsWith("buck") && entry == lastEntry && !tutLast;
+            lastEntry = entry; tutLast = tut;
+            if (tut && TutorialPopup.waitingForSpurButton) Input.SetKey(KeyCode.Space, i % 2 == 0);
+            else Input.SetKey(KeyCode.Space, false);
+            Input.SetKey(KeyCode.G, tut && TutorialPopup.waitingForGripButton ? i % 2 == 0 : buck);
+            Input.SetMouseButton(0, tut && !TutorialPopup.waitingForGripButton && !TutorialPopup.waitingForSpurButton && i % 2 == 0);
             Frames(1);
-            if (i % 10 == 0) Console.WriteLine("F" + i + " " + Application.loadedLevelName + " match=" + (GameObject.Find("MatchHandler") ? State("MatchHandler") : "-")
-                + " rider=" + (GameObject.Find("Rider") ? State("Rider") : "-") + " bull=" + (GameObject.Find("MatchHandler") && Find("MatchHandler").GetComponent<MatchHandler>().bull ? BullAnim() : "-")
-                + " ts=" + Time.timeScale + " timer=" + (GameObject.Find("HUD/Timer Box/Timer Text") ? Text("HUD/Timer Box/Timer Text") : "-")
-                + " tut=" + (GameObject.Find("Tutorial Popup") ? Text("Tutorial Popup/text") : "-"));
+            string s = Snap();
+            if (s != last) Console.WriteLine("F" + i + " t=" + Time.time.ToString("0.00") + " " + s + " timer=" + (GameObject.Find("Timer Text") ? Text("Timer Text") : "-"));
+            last = s;
         }
+        Console.WriteLine("grip=" + PlayerProfile.gripTutorialComplete + " spur=" + PlayerProfile.spurTutorialComplete + " score=" + PlayerProfile.GetMatchScore("rock_bar","angus") + " money=" + PlayerProfile.money);
     }
 }

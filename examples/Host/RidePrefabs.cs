@@ -93,6 +93,11 @@ namespace Host
             BullAI ai = bull.AddComponent<BullAI>();
             ai.colliderAnim = colliderer.AddComponent<Animator>();
             ai.scriptedActions = scriptedActions;
+            // A trot after every buck or two, now and then a spur.
+            ai.trotRateMin = 1;
+            ai.trotRateMax = 2;
+            ai.spurRateMin = 2;
+            ai.spurRateMax = 4;
             Transform actions = Scenes.Make("Actions", bull.transform, 0, 0).transform;
             ai.trotActions = new BullAction[] { MakeAction(actions, "trot_1", 2, 0), MakeAction(actions, "trot_2", 1, 1) };
             ai.buckActions = new BullAction[] { MakeAction(actions, "buck_1", 0, 0),
@@ -122,9 +127,9 @@ namespace Host
             data.Animations.Add(MakeAnim("trot_1", 1f));
             data.Animations.Add(MakeAnim("trot_2", 1.2f));
             data.Animations.Add(MakeAnim("trot_forward", 1f));
-            data.Animations.Add(MakeAnim("buck_1", 1f, "buck", 0.5f));
-            data.Animations.Add(MakeAnim("buck_2", 1.6f, "buckStart", 0.2f, "buck", 0.8f, "buckEnd", 1.4f));
-            data.Animations.Add(MakeAnim("teleport_1", 1.4f, "disappear", 0.4f, "reappear", 1f));
+            data.Animations.Add(MakeAnim("buck_1", 0.8f, "buck", 0.4f));
+            data.Animations.Add(MakeAnim("buck_2", 1.2f, "buckStart", 0.1f, "buck", 0.6f, "buckEnd", 1f));
+            data.Animations.Add(MakeAnim("teleport_1", 1.2f, "disappear", 0.4f, "reappear", 0.9f));
             data.Animations.Add(MakeAnim("spur_1", 1.2f, "spur", 0.3f));
             data.Animations.Add(MakeAnim("turn_1", 1f, "flip", 0.5f));
             SkeletonDataAsset asset = new SkeletonDataAsset();

@@ -79,8 +79,8 @@ namespace Host
             rider.shadow = Scenes.MakeSprite("Shadow", go.transform, 0, -4).GetComponent<SpriteRenderer>();
             rider.snapPrefab_Bucked = RidePrefabs.SnapBucked;
             rider.snapPrefab_Success = RidePrefabs.SnapSuccess;
-            rider.staminaLookup = Levels(2f, 0.2f);     // seconds of grip
-            rider.recoveryLookup = Levels(0.5f, 0.1f);  // stamina back per second
+            rider.staminaLookup = Levels(3f, 0.2f);     // seconds of grip
+            rider.recoveryLookup = Levels(1f, 0.1f);    // stamina back per second
             rider.balanceLookup = Levels(2f, -0.1f);    // seconds off balance when exhausted
             rider.spurLookup = Levels(0.5f, 0.05f);     // stamina back per spur
             rider.styleLookup = Levels(1f, -0.05f);     // spacing of score grants
