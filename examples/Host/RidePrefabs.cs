@@ -105,6 +105,14 @@ namespace Host
             ai.spurActions = new BullAction[] { MakeAction(actions, "spur_1", 1, 0) };
             ai.turnActions = new BullAction[] { MakeAction(actions, "turn_1", 0, 0) };
             ai.forwardTrot = MakeAction(actions, "trot_forward", 3, 0);
+            if (bullID == "angus")
+            {
+                // The training bull trots at half speed between his bucks.
+                foreach (BullAction trot in ai.trotActions)
+                {
+                    trot.animSpeed = 0.5f;
+                }
+            }
         }
 
         static BullAction MakeAction(Transform actions, string anim, float forwardMove, float backwardMove)

@@ -8,8 +8,8 @@ namespace Host
     /// <summary>
     /// The ride scenes: "Bull Ride" (the arena in world units: its camera shows 25.6 x 14.4
     /// units and follows the rider), "Environment" (the venue backdrop, loaded by its script) and
-    /// "HUD" (in pixels with its own camera, kept above the arena at y 1000 so taps on it never
-    /// land on arena objects).
+    /// "HUD" (in pixels with its own camera, kept above the arena at y 1000: buttons test a tap
+    /// against every camera, and the arena camera must never see a HUD button).
     /// </summary>
     public static class RideScenes
     {
@@ -25,7 +25,7 @@ namespace Host
                 case "HUD":
                     BuildHud();
                     break;
-                default:
+                default: // "Environment"
                     Scenes.Make(name, null, 0, 0).AddComponent<Environment>();
                     break;
             }

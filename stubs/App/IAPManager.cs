@@ -8,7 +8,7 @@ namespace App
 	{
 		/// <summary>
 		/// False (the default): billing is unavailable and purchases are unpaid. A test may set it
-		/// true to make billing available and every purchase paid at once; nothing resets it.
+		/// true to make billing available and every purchase paid at once.
 		/// </summary>
 		public static bool billingAvailable = false;
 

@@ -1,4 +1,6 @@
 using App;
+using GALBEVIA.FrontEnd;
+using SimpleJSON;
 using UnityEngine;
 
 namespace GALBEVIA.BullRide
@@ -7,7 +9,8 @@ namespace GALBEVIA.BullRide
     /// The arena screen after a round: the round, its result and a hint. After displayTime
     /// seconds of game time it moves the match on: a failed round is ridden again (retryCount up,
     /// no energy spent), a passed round 1 or 2 leads to the next round, and a passed round 3 ends
-    /// the match back at Bull Select. The object hides itself when it wakes.
+    /// the match back at Bull Select, which prompts for the next event once this one is complete.
+    /// The object hides itself when it wakes.
     /// </summary>
     public class Jumbotron : MonoBehaviour
     {
@@ -88,10 +91,33 @@ namespace GALBEVIA.BullRide
             }
             else
             {
+                BullSelect.showEventUnlockPrompt = GetNextLockedEvent(_matchData.eventData);
                 MusicManager.StopAllMusic();
                 Framework.GetLoadingScreen().DisplayLoadingScreen();
                 SceneManager.Screen("Bull Select", _matchData.eventData);
             }
+        }
+
+        /// <summary>
+        /// The id of the event after this one (eventData order) once every match of this one has
+        /// a score and the next is still locked; null otherwise. Bull Select then prompts for it.
+        /// </summary>
+        static string GetNextLockedEvent(SelectedEventData eventData)
+        {
+            foreach (string bullID in eventData.GetMatchBulls())
+            {
+                if (PlayerProfile.GetMatchScore(eventData.eventID, bullID) <= 0)
+                {
+                    return null;
+                }
+            }
+            JSONArray events = JSON.Parse(Resources.Load<TextAsset>("eventData").text)["events"].AsArray;
+            if (eventData.eventIndex + 1 >= events.Count)
+            {
+                return null;
+            }
+            string nextID = events[eventData.eventIndex + 1]["id"].Value;
+            return PlayerProfile.IsEventUnlocked(nextID) ? null : nextID;
         }
 
         RoundData GetRoundData()

@@ -376,6 +376,7 @@ namespace GALBEVIA.BullRide {
       // A passed round always records 999 stamina, not a measured value.
       data.staminaLeft = 999f;
       data.buckOffTime = HUD.gameTimer.timer;
+      PlayerProfile.UpdateBullVsRecord(bullID + "_" + difficulty, 1, 0);
 
       App.MusicManager.PlaySong("stinger_success");
       App.MusicManager.PlayRandomFlintVO("flint_rideSuccess");
@@ -604,6 +605,7 @@ namespace GALBEVIA.BullRide {
       data.riderPoints = 0;
       data.staminaLeft = 0f;
       data.buckOffTime = HUD.gameTimer.timer;
+      PlayerProfile.UpdateBullVsRecord(bullID + "_" + difficulty, 0, 1);
 
       App.MusicManager.PlaySong("stinger_fail");
       App.MusicManager.PlayRandomFlintVO("flint_rideFail");

@@ -68,7 +68,7 @@ namespace GALBEVIA.BullRide
             {
                 _prevTimeScale = Time.timeScale;
             }
-            Time.timeScale = 0f;
+            SetTimeScale(0f);
             _shown = true;
             _waitForAction = waitForAction;
             _onComplete = onComplete;
@@ -105,6 +105,24 @@ namespace GALBEVIA.BullRide
             _instance.gameObject.SetActive(true);
         }
 
+        /// <summary>
+        /// In the ride, time goes through the MatchHandler (as the rider does it), so the bull and
+        /// the rider follow the stop and the restart; elsewhere only Time.timeScale changes.
+        /// </summary>
+        static void SetTimeScale(float timeScale)
+        {
+            GameObject match = GameObject.Find("MatchHandler");
+            if (match != null)
+            {
+                MatchHandler.TimeScaleAffectsPhysics = true;
+                match.SendMessage("TimeScale", timeScale);
+            }
+            else
+            {
+                Time.timeScale = timeScale;
+            }
+        }
+
         public static void Hide()
         {
             if (waitingForSpurButton)
@@ -116,7 +134,7 @@ namespace GALBEVIA.BullRide
             waitingForItemPurchase = false;
 
             _shown = false;
-            Time.timeScale = _prevTimeScale;
+            SetTimeScale(_prevTimeScale);
             _instance.gameObject.SetActive(false);
 
             // Cleared first: the callback may show the next pop-up.
