@@ -1,5 +1,4 @@
 // Stand-in for SimpleJSON's JSONNode: the base node with key and index lookups, value conversions and null-like missing nodes.
-using System;
 using System.Globalization;
 
 namespace SimpleJSON

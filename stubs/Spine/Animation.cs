@@ -17,7 +17,6 @@ namespace Spine {
         }
 
         public string Name { get { return name; } }
-        public List<Timeline> Timelines { get { return timelines; } }
         public float Duration { get { return duration; } }
 
         /// <summary>

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
     }
 
     public static class Application

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour.
-using System;
 
 namespace UnityEngine
 {
@@ -9,12 +8,10 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 
         public Renderer renderer { get { return gameObject.renderer; } }
         public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
-        public Collider collider { get { return gameObject.collider; } }
         public Collider2D collider2D { get { return gameObject.collider2D; } }
         public ParticleSystem particleSystem { get { return gameObject.particleSystem; } }
         public GUIText guiText { get { return gameObject.guiText; } }
@@ -23,7 +20,6 @@ namespace UnityEngine
         public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component

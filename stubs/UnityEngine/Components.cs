@@ -25,10 +25,6 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-    }
-
     public class Sprite : Object
     {
         // Host side: the sprite's size in world units at scale 1 (Unity's is read-only).
@@ -76,8 +72,6 @@ namespace UnityEngine
                 return _material;
             }
         }
-
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class SpriteRenderer : Renderer
@@ -90,7 +84,7 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; }
 
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {
@@ -192,13 +186,11 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return transform.position; }
-            set { transform.position = value; }
         }
 
         public Quaternion rotation
         {
             get { return transform.rotation; }
-            set { transform.rotation = value; }
         }
 
         public void MovePosition(Vector3 position)
@@ -256,7 +248,7 @@ namespace UnityEngine
         }
 
         public Vector2 size { get; set; }
-        public Vector2 offset { get; set; }
+        public Vector2 offset { get; }
     }
 
     public struct RaycastHit2D

@@ -44,15 +44,12 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static int _seed;
         private static System.Random _random = new System.Random(0);
 
         public static int seed
         {
-            get { return _seed; }
             set
             {
-                _seed = value;
                 _random = new System.Random(value);
             }
         }
@@ -73,9 +70,6 @@ namespace UnityEngine
 
     public enum FogMode
     {
-        Linear = 1,
-        Exponential = 2,
-        ExponentialSquared = 3
     }
 
     public static class RenderSettings

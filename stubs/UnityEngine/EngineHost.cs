@@ -35,10 +35,6 @@ namespace UnityEngine
             foreach (KeyValuePair<string, AsyncOperation> load in loads)
             {
                 LoadScene(load.Key);
-                if (load.Value != null)
-                {
-                    load.Value.isDone = true;
-                }
             }
 
             Time.unscaledDeltaTime = deltaTime;

@@ -23,7 +23,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
+        public int fingerId { get; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
@@ -46,7 +46,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return _keysUp.Contains(key); }
         public static bool GetMouseButton(int button) { return _buttons.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return _buttonsDown.Contains(button); }
-        public static bool GetMouseButtonUp(int button) { return _buttonsUp.Contains(button); }
 
         public static int touchCount { get { return _touches.Length; } }
 
@@ -115,14 +114,7 @@ namespace UnityEngine
 
     public enum TouchScreenKeyboardType
     {
-        Default,
-        ASCIICapable,
-        NumbersAndPunctuation,
-        URL,
-        NumberPad,
-        PhonePad,
-        NamePhonePad,
-        EmailAddress
+        Default
     }
 
     public class TouchScreenKeyboard

@@ -10,9 +10,6 @@ namespace UnityEngine
 {
     public class PlayerPrefsException : Exception
     {
-        public PlayerPrefsException(string error) : base(error)
-        {
-        }
     }
 
     public static class PlayerPrefs
@@ -74,16 +71,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Prefs[key] = value; }
         public static void SetFloat(string key, float value) { Prefs[key] = value; }
         public static void SetString(string key, string value) { Prefs[key] = value ?? ""; }
-
-        public static bool HasKey(string key)
-        {
-            return Prefs.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Prefs.Remove(key);
-        }
 
         public static void DeleteAll()
         {

@@ -66,7 +66,6 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets()
         {
             AsyncOperation operation = new AsyncOperation();
-            operation.isDone = true;
             return operation;
         }
 
