@@ -36,7 +36,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> _keysUp = new HashSet<KeyCode>();
         private static readonly HashSet<int> _buttons = new HashSet<int>();
         private static readonly HashSet<int> _buttonsDown = new HashSet<int>();
-        private static readonly HashSet<int> _buttonsUp = new HashSet<int>();
         private static Touch[] _touches = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
@@ -65,9 +64,9 @@ namespace UnityEngine
 
         public static void SetMouseButton(int button, bool down)
         {
-            if (down ? _buttons.Add(button) : _buttons.Remove(button))
+            if ((down ? _buttons.Add(button) : _buttons.Remove(button)) && down)
             {
-                (down ? _buttonsDown : _buttonsUp).Add(button);
+                _buttonsDown.Add(button);
             }
         }
 
@@ -81,7 +80,6 @@ namespace UnityEngine
             _keysDown.Clear();
             _keysUp.Clear();
             _buttonsDown.Clear();
-            _buttonsUp.Clear();
         }
 
         internal static void Clear()
