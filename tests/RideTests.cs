@@ -170,10 +170,19 @@ public class RideTests : GameTest, IDisposable
         Assert.Equal("Normal", RiderState);
         Assert.InRange(Fill, drained + 0.1f, drained + 0.2f);
 
+        Assert.False(Shown("Pip(Clone)"));
         Press(input, false, true);
         Frames(1);
         Assert.True(Shown("HUD/Button Spur Pressed"));
         Assert.Equal("Spurring", RiderState);
+        // The spur clip's event: its points with a pip (time's score grants have none), and
+        // stamina that recovery alone would not fill by now; then the clip ends in Normal.
+        int points = Match.points;
+        Seconds(0.6f);
+        Assert.True(Match.points >= points + Match.bull.GetComponent<BullAI>().pointsPerSpur);
+        Assert.True(Shown("Pip(Clone)"));
+        Assert.Equal(1f, Fill);
+        Assert.Equal("Normal", RiderState);
     }
 
     // Grip: the G key, or the right third of the lower half; spur: Space or the left third.
@@ -304,7 +313,16 @@ public class RideTests : GameTest, IDisposable
         Hold(KeyCode.Space, true);
         Assert.False(Popup);
         Assert.Equal("Spurring", RiderState);
-        Until(() => State == "Success");
+        // The spur lands and ends the lesson's wait, so the rider grips again from Normal; each
+        // buck after it is gripped and the ride is won.
+        Until(() => RiderState == "Normal");
+        Hold(KeyCode.G, true);
+        Assert.Equal("Anchored", RiderState);
+        Hold(KeyCode.G, false);
+        Until(() => State == "Success" || State == "Fail");
+        Assert.Equal("Success", State);
+        Until(() => Shown("Round Popup"));
+        Assert.Equal("ROUND 3", Text("Round Popup/text"));
         Assert.True(PlayerProfile.Load());
         Assert.True(PlayerProfile.gripTutorialComplete && PlayerProfile.spurTutorialComplete && PlayerProfile.eightSecondsTutorialComplete);
     }

@@ -159,12 +159,16 @@ namespace Host
 
         /// <summary>
         /// "Riders/&lt;skin&gt;": the skin root with its links and animator (controller
-        /// "RiderControllers/Rider_Controller_&lt;suffix&gt;"), Rider_Root/Rider_Body hinged to the
+        /// "RiderControllers/Rider_Controller_&lt;suffix&gt;" with the spur clip), Rider_Root/Rider_Body hinged to the
         /// saddle, a head on a loose neck and a hat on its own hinge.
         /// </summary>
         static void RegisterRider(string skin, string suffix)
         {
-            EngineHost.RegisterAsset("RiderControllers/Rider_Controller_" + suffix, new RuntimeAnimatorController());
+            // A spur lands partway through its half-second clip, before the bull's next move,
+            // and the rider is back in Normal after it.
+            RuntimeAnimatorController controller = new RuntimeAnimatorController();
+            controller.AddClip("Spur", 0.5f, "Normal", "SpurEvent", 0.25f);
+            EngineHost.RegisterAsset("RiderControllers/Rider_Controller_" + suffix, controller);
 
             GameObject go = EngineHost.CreatePrefab("Riders/" + skin);
             go.AddComponent<Animator>();

@@ -43,6 +43,27 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object
     {
+        internal readonly Dictionary<string, Clip> clips = new Dictionary<string, Clip>();
+
+        // Host side: the clip a state plays (its length, the state that follows it and one event
+        // sent by message name at eventTime). States without a clip hold until the next Play.
+        public void AddClip(string state, float length, string nextState, string eventName, float eventTime)
+        {
+            Clip clip = new Clip();
+            clip.length = length;
+            clip.nextState = nextState;
+            clip.eventName = eventName;
+            clip.eventTime = eventTime;
+            clips[state] = clip;
+        }
+
+        internal class Clip
+        {
+            public float length;
+            public string nextState;
+            public string eventName;
+            public float eventTime;
+        }
     }
 
     public class Renderer : Component
@@ -141,10 +162,12 @@ namespace UnityEngine
         }
     }
 
-    // No state machine: the current state is the one last played.
+    // The state last played runs for its clip's length in the controller, advanced by the engine
+    // each frame between Update and LateUpdate; then the controller's next state follows.
     public class Animator : Behaviour
     {
         private string _state = "";
+        private float _time;
 
         public Animator()
         {
@@ -157,6 +180,27 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             _state = stateName;
+            _time = 0f;
+        }
+
+        internal void Advance(float deltaTime)
+        {
+            RuntimeAnimatorController.Clip clip;
+            if (runtimeAnimatorController == null || !runtimeAnimatorController.clips.TryGetValue(_state, out clip))
+            {
+                return;
+            }
+            float from = _time;
+            _time += deltaTime * speed;
+            if (clip.eventName != null && from < clip.eventTime && clip.eventTime <= _time)
+            {
+                gameObject.SendMessage(clip.eventName);
+            }
+            if (_time >= clip.length)
+            {
+                _state = clip.nextState;
+                _time = 0f;
+            }
         }
 
         public void SetTrigger(string name)

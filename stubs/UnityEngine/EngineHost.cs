@@ -60,6 +60,11 @@ namespace UnityEngine
             MonoBehaviour[] frame = scripts.FindAll(mb => mb.started && IsRunning(mb)).ToArray();
             foreach (string phase in new string[] { "FixedUpdate", "Update", "LateUpdate" })
             {
+                // Animators move on (and send their clips' events) between Update and LateUpdate.
+                if (phase == "LateUpdate")
+                {
+                    AdvanceAnimators();
+                }
                 foreach (MonoBehaviour mb in frame)
                 {
                     if (!mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy)
@@ -79,6 +84,18 @@ namespace UnityEngine
             }
             FlushDestroys();
             Input.EndFrame();
+        }
+
+        private static void AdvanceAnimators()
+        {
+            foreach (GameObject go in objects.ToArray())
+            {
+                Animator animator = go.GetComponent<Animator>();
+                if (animator != null && animator.enabled && go.activeInHierarchy && !go.isAsset && !go.destroyed)
+                {
+                    animator.Advance(Time.deltaTime);
+                }
+            }
         }
 
         public static void Run(int frames, float deltaTime)

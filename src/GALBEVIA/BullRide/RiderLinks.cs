@@ -35,5 +35,12 @@ namespace GALBEVIA.BullRide
         public Vector3 glovesOffset;
         public float outfitScale = 1f;
         public Vector3 outfitOffset;
+
+        // The Spur clip's animation event reaches the animator's object, this skin root; the
+        // RiderScript that handles it sits on the parent "Rider".
+        void SpurEvent()
+        {
+            transform.parent.SendMessage("SpurEvent");
+        }
     }
 }
