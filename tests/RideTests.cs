@@ -239,9 +239,11 @@ public class RideTests : GameTest, IDisposable
     {
         Boot(true);
         Open(NewMatch("rock_bar", "bullzeye"));
+        AudioSource crowd = Find("CrowdManager").GetComponent<AudioSource>();
         TapHud("HUD/Pause Button");
         Assert.True(Shown("HUD/Pause Menu"));
         Assert.Equal(0f, Time.timeScale);
+        Assert.False(crowd.isPlaying);
         Assert.True(Find("Rider_Body").GetComponent<Rigidbody>().isKinematic);
         float timer = Timer, moveTime = Move.Time;
         Hold(KeyCode.G, true);
@@ -254,6 +256,7 @@ public class RideTests : GameTest, IDisposable
         TapHud("HUD/Pause Menu/Continue");
         Assert.False(Shown("HUD/Pause Menu"));
         Assert.Equal(1f, Time.timeScale);
+        Assert.True(crowd.isPlaying);
         Assert.False(Find("Rider_Body").GetComponent<Rigidbody>().isKinematic);
         Seconds(0.5f);
         Assert.True(Timer > timer);
@@ -265,6 +268,14 @@ public class RideTests : GameTest, IDisposable
         Assert.True(Shown("Bull Select"));
         Assert.False(Shown("Bull Ride"));
         Assert.Equal(1f, Time.timeScale);
+
+        // The next ride's loading can't be paused, and the ride starts.
+        Tap("Bull Select/ride");
+        Seconds(1);
+        PressKey(KeyCode.Escape);
+        Assert.Equal("PreIntro", State);
+        Assert.False(PauseMenu.GamePaused);
+        Until(() => State == "Ride");
     }
 
     [Fact]

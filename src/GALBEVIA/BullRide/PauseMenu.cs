@@ -6,7 +6,8 @@ namespace GALBEVIA.BullRide
     /// Pause overlay of the ride, opened by the HUD's pause button or by leaving the app. Opening
     /// it raises PauseMenuOpenEvent (the match saves its time scale and freezes the bull and rider)
     /// and then stops time; Continue raises PauseMenuContinueEvent (the match restores the time
-    /// scale); Quit restarts time and raises PauseMenuQuitEvent (the match returns to Bull Select).
+    /// scale); Quit restarts time, switches pausing off and raises PauseMenuQuitEvent (the match
+    /// returns to Bull Select). The crowd ambience is paused while the menu is open.
     /// The object hides itself when it wakes.
     /// </summary>
     public class PauseMenu : MonoBehaviour
@@ -52,6 +53,7 @@ namespace GALBEVIA.BullRide
 
             GamePaused = true;
             gameObject.SetActive(true);
+            CrowdManager.PauseCrowd();
 
             // Listeners read the running time scale before it is stopped.
             if (PauseMenuOpenEvent != null)
@@ -65,6 +67,7 @@ namespace GALBEVIA.BullRide
         {
             GamePaused = false;
             gameObject.SetActive(false);
+            CrowdManager.StartCrowd();
 
             if (PauseMenuContinueEvent != null)
             {
@@ -76,8 +79,10 @@ namespace GALBEVIA.BullRide
         {
             GamePaused = false;
             gameObject.SetActive(false);
-            // Nothing resumes the match, so time is restarted here for the screens that follow.
+            // Nothing resumes the match, so time is restarted here for the screens that follow,
+            // and pausing stays off until the next ride enters its Ride state.
             Time.timeScale = 1f;
+            HUD.PauseEnabled = false;
 
             if (PauseMenuQuitEvent != null)
             {
