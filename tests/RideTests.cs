@@ -51,6 +51,7 @@ public class RideTests : GameTest, IDisposable
         {
             PlayerProfile.SetGripTutorialComplete();
             PlayerProfile.SetSpurTutorialComplete();
+            PlayerProfile.SetProShopTutorialComplete();
         }
     }
 
@@ -339,12 +340,26 @@ public class RideTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void TheProShopTutorialWaitsForAPurchase()
+    public void TheFirstPrizeOpensTheProShopLessonWhichWaitsForAPurchase()
     {
         Boot(false);
-        PlayerProfile.AwardPrize(250);
-        SceneManager.Screen("Pro Shop", "Bull Select");
+        PlayerProfile.SetGripTutorialComplete();
+        PlayerProfile.SetSpurTutorialComplete();
+        // With no bucks to spend the match ends at Bull Select.
+        MatchData match = NewMatch("rock_bar", "angus", 3);
+        match.round1Data = Pass(9000);
+        match.round2Data = Pass(9000);
+        match.prize = 0;
+        Open(match);
+        Until(() => Shown("Bull Select"));
+
+        match = NewMatch("rock_bar", "angus", 3);
+        match.round1Data = Pass(9000);
+        match.round2Data = Pass(9000);
+        Open(match);
+        Until(() => Shown("Pro Shop"));
         Frames(3);
+        Assert.Contains("STATS", Text("tutorial popup/text"));
         Input.SetMouseButton(0, true);
         Frames(1);
         Input.SetMouseButton(0, false);
@@ -356,6 +371,19 @@ public class RideTests : GameTest, IDisposable
         Assert.Equal(1f, Time.timeScale);
         Assert.True(PlayerProfile.proShopTutorialComplete);
         Assert.Equal("straw", PlayerProfile.GetEquippedGear(GearDB.Category.HATS));
+
+        // Back at Bull Select, its Pro Shop button and Event Select's now open the shop.
+        Tap("Pro Shop/back");
+        Frames(30);
+        Tap("Bull Select/pro shop");
+        Frames(30);
+        Tap("Pro Shop/back");
+        Frames(30);
+        Tap("Bull Select/back");
+        Frames(30);
+        Tap("Event Select/pro shop");
+        Frames(30);
+        Assert.True(Shown("Pro Shop"));
     }
 
     static AudioSource Music(string field)

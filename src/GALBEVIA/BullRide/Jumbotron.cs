@@ -9,7 +9,8 @@ namespace GALBEVIA.BullRide
     /// The arena screen after a round: the round, its result and a hint. After displayTime
     /// seconds of game time it moves the match on: a failed round is ridden again (retryCount up,
     /// no energy spent), a passed round 1 or 2 leads to the next round, and a passed round 3 ends
-    /// the match back at Bull Select, which prompts for the next event once this one is complete.
+    /// the match back at Bull Select, which prompts for the next event once this one is complete
+    /// (by way of the Pro Shop's lesson while that is not done and the player has bucks).
     /// The object hides itself when it wakes.
     /// </summary>
     public class Jumbotron : MonoBehaviour
@@ -94,7 +95,16 @@ namespace GALBEVIA.BullRide
                 BullSelect.showEventUnlockPrompt = GetNextLockedEvent(_matchData.eventData);
                 MusicManager.StopAllMusic();
                 Framework.GetLoadingScreen().DisplayLoadingScreen();
-                SceneManager.Screen("Bull Select", _matchData.eventData);
+                // Bucks to spend before the shop's lesson is done: the lesson runs in the Pro
+                // Shop, whose back returns to Bull Select.
+                if (!PlayerProfile.proShopTutorialComplete && PlayerProfile.money > 0)
+                {
+                    SceneManager.Screen("Pro Shop", "Bull Select");
+                }
+                else
+                {
+                    SceneManager.Screen("Bull Select", _matchData.eventData);
+                }
             }
         }
 
