@@ -415,14 +415,22 @@ public class RideTests : GameTest, IDisposable
     }
 
     [Theory]
-    [InlineData("rock_bar", "angus", "rock_bar")]
-    [InlineData("big_sky", "kiss", "state_fair")]
-    public void TheVenueBackdropFallsBackToTheStateFair(string eventID, string bullID, string backdrop)
+    [InlineData("rock_bar", "angus", "rock_bar", 0)]
+    [InlineData("big_sky", "kiss", "state_fair", 0)]
+    [InlineData("world_finals", "bushwacker", "world_finals", 5)]
+    public void TheVenueBackdropFallsBackToTheStateFair(string eventID, string bullID, string backdrop, int sparklerCount)
     {
         Boot(true);
         Open(NewMatch(eventID, bullID), "Intro");
         Assert.True(Shown("Environment/" + backdrop + "(Clone)"));
         Assert.Equal(1, Find("Environment").transform.childCount);
+        // World Finals' sparklers go out and light up again during the ride.
+        ParticleSystem[] sparklers = Find("Environment").GetComponentsInChildren<ParticleSystem>();
+        Assert.Equal(sparklerCount, sparklers.Length);
+        Until(() => State == "Ride");
+        Until(() => sparklers.All(p => !p.enableEmission));
+        Until(() => sparklers.Length == 0 || sparklers.Any(p => p.enableEmission));
+        Assert.Equal("Ride", State);
     }
 
     // Points are hundredths: 3250 shows as "32.50", 3500 as "35".

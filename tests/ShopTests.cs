@@ -116,6 +116,7 @@ public class ShopTests : GameTest
         Assert.Null(PlayerProfile.GetEquippedGear(HATS));
 
         Tap(Bar + "cash store/close");
+        Seconds(0.5f);
         PlayerProfile.AwardPrize(100);
         Tap(Shop + "buy");
         Assert.Equal(50, PlayerProfile.money);
@@ -218,6 +219,7 @@ public class ShopTests : GameTest
         Assert.Equal("Kira", PlayerProfile.riderSkin);
 
         Tap(Bar + "coin store/close");
+        Seconds(0.5f);
         PlayerProfile.AwardBullChips(15);
         Tap("Pro Shop/unlock rider");
         Assert.Equal(5, PlayerProfile.bullChips);
@@ -277,6 +279,7 @@ public class ShopTests : GameTest
         Assert.False(Shown(Box + "refill"));
         Tap(Box + "continue");
         Assert.False(Shown(Bar + "alert box"));
+        Seconds(0.5f);
 
         PlayerProfile.UseEnergy(1);
         Tap(Bar + "energy");
@@ -288,6 +291,7 @@ public class ShopTests : GameTest
         Assert.Equal(5, PlayerProfile.energy);
         Assert.Equal("5/5", Text(Bar + "energy/text"));
         Assert.Equal(10, PlayerPrefs.GetInt("bullChips"));
+        Seconds(0.5f);
 
         PlayerProfile.UseEnergy(1);
         PlayerProfile.SpendBullChips(5);
@@ -308,10 +312,12 @@ public class ShopTests : GameTest
         Assert.Equal(AlertManager.IAP_UNAVAILABLE, Text(Box + "message"));
         Assert.False(Shown(Bar + "coin store"));
         Tap(Box + "continue");
+        Seconds(0.5f);
         Tap(Bar + "cash");
         Tap(Bar + "cash store/large");
         Assert.Equal(AlertManager.IAP_UNAVAILABLE, Text(Box + "message"));
         Tap(Box + "continue");
+        Seconds(0.5f);
         Assert.Equal(20, PlayerProfile.bullChips);
         Assert.Equal(0, PlayerProfile.money);
 
@@ -320,6 +326,8 @@ public class ShopTests : GameTest
         {
             Tap(Bar + "chips");
             Tap(Bar + "coin store/medium");
+            Tap(Bar + "coin store/close");
+            Seconds(0.5f);
             Tap(Bar + "cash");
             Tap(Bar + "cash store/small");
         }
@@ -345,6 +353,10 @@ public class ShopTests : GameTest
         Assert.False(Shown(Box + "close"));
         Assert.False(Shown(Bar + "coin store"));
         Assert.True(Shown(Bar + "screen dim"));
+        // The dim takes a tap meant for a button behind the alert.
+        Tap("Pro Shop/back");
+        Frames(2);
+        Assert.False(Shown("Main Menu"));
         Tap(Box + "continue");
         Seconds(1);
         Assert.False(Shown(Bar + "alert box"));

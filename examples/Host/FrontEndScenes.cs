@@ -359,6 +359,8 @@ namespace Host
             bar.chipsText = Scenes.MakeText("text", bar.CoinButton.transform, 0, 0, -0.2f);
 
             bar.ScreenDim = Scenes.MakeSprite("screen dim", t, 0, -320, -3).AddComponent<ScreenBG>();
+            // The dim takes the taps meant for the screen's buttons behind a popup.
+            bar.ScreenDim.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1280, 720);
             bar.AlertBoxObj = BuildAlertBox(t);
             bar.CoinStore = BuildStore<IAPCoinStore>("coin store", t);
             bar.CashStore = BuildStore<IAPCashStore>("cash store", t);

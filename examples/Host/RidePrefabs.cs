@@ -11,8 +11,9 @@ namespace Host
     /// <summary>
     /// Placeholder prefabs for the Resources paths the ride scripts load: a bull per bull and
     /// difficulty of the event data (and the tutorial Angus variants), the rider skins with their
-    /// animator controllers, gear pieces, venue backdrops, and the darkener, pip and snap
-    /// prefabs the ride scene points at. The ride is in world units (the stage is 24 wide).
+    /// animator controllers, gear pieces, venue backdrops (World Finals' with its sparklers), and
+    /// the darkener, pip and snap prefabs the ride scene points at. The ride is in world units
+    /// (the stage is 24 wide).
     /// </summary>
     static class RidePrefabs
     {
@@ -61,6 +62,15 @@ namespace Host
             // The state fair is the backdrop of every event without its own.
             Scenes.MakeSprite("backdrop", EngineHost.CreatePrefab("Environments/state_fair").transform, 0, 2, 20);
             Scenes.MakeSprite("backdrop", EngineHost.CreatePrefab("Environments/" + EventID.ROCK_BAR).transform, 0, 2, 20);
+            // The World Finals stage has a row of sparklers that WorldFinalsSparklers lights.
+            GameObject finals = EngineHost.CreatePrefab("Environments/" + EventID.WORLD_FINALS);
+            Scenes.MakeSprite("backdrop", finals.transform, 0, 2, 20);
+            ParticleSystem[] sparklers = new ParticleSystem[5];
+            for (int i = 0; i < sparklers.Length; i++)
+            {
+                sparklers[i] = Scenes.Make("sparkler", finals.transform, -8 + 4 * i, 8, 19).AddComponent<ParticleSystem>();
+            }
+            finals.AddComponent<WorldFinalsSparklers>().sparklers = sparklers;
 
             Darkener = EngineHost.CreatePrefab("Darkener");
             Darkener.AddComponent<SpriteRenderer>();
