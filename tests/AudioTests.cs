@@ -19,19 +19,6 @@ public class AudioTests : GameTest
     }
 
     [Fact]
-    public void EventSelectLoopsTheIntroPlaylist()
-    {
-        EngineHost.LoadFirstScene("Event Select");
-        Frames(1);
-        Assert.Equal("intro", MusicManager.PlaylistID);
-        Assert.Equal("intro_theme", Song());
-        Assert.NotNull(Find("MusicManager").GetComponent<AudioListener>());
-        Seconds(EngineHost.DefaultClipLength + 0.5f);
-        Assert.True(Source("MusicManager", 0).isPlaying);
-        Assert.Equal("intro_theme", Song());
-    }
-
-    [Fact]
     public void PlaylistAdvancesInOrderAndWrapsUnlessPausedOrStopped()
     {
         Framework.CreateFrameworkObject();

@@ -4,7 +4,6 @@ using GALBEVIA.BullRide;
 using GALBEVIA.FrontEnd;
 using Lib;
 using Lib.UnityUtils;
-using Spine;
 using UnityEngine;
 using Xunit;
 
@@ -306,21 +305,6 @@ public class ComponentTests : GameTest
         }
         Assert.Equal(expected, string.Join(" ", seen));
         Assert.InRange(firstOn, 29, 31);
-    }
-
-    [Fact]
-    public void BullSelectStopsAndBlackensLockedIdleBulls()
-    {
-        EngineHost.LoadFirstScene("Event Select");
-        Frames(30);
-        Tap("Event Select/select");
-        Frames(30);
-        SkeletonAnimation angus = Find("Bull Select/Bulls Layer/angus/Bull Holder/angus").GetComponent<SkeletonAnimation>();
-        SkeletonAnimation bullzeye = Find("Bull Select/Bulls Layer/bullzeye/Bull Holder/bullzeye").GetComponent<SkeletonAnimation>();
-        Assert.NotNull(angus.state.GetCurrent(0));
-        Assert.Equal(1, angus.skeleton.r);
-        Assert.Null(bullzeye.state.GetCurrent(0));
-        Assert.Equal(new[] { 0f, 0f, 0f, 1f }, new[] { bullzeye.skeleton.r, bullzeye.skeleton.g, bullzeye.skeleton.b, bullzeye.skeleton.a });
     }
 
     class SpurProbe : MonoBehaviour

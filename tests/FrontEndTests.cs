@@ -110,6 +110,7 @@ public class FrontEndTests : GameTest
         Assert.True(SceneManager.IsSceneInStack("Event Select"));
         Assert.True(SceneManager.IsSceneActive("Event Select"));
         Assert.Equal("intro", MusicManager.PlaylistID);
+        Assert.NotNull(Find("MusicManager").GetComponent<AudioListener>());
         // The framework's frame starts the next song when the first (2 s) ends.
         Seconds(3);
         Assert.Contains(Find("MusicManager").GetComponentsInChildren<AudioSource>(),

@@ -88,7 +88,7 @@ public abstract class GameTest
     {
         Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
         EngineHost.Step(Frame);
-        Input.SetTouches(new Touch { position = to, deltaPosition = to - from, phase = TouchPhase.Ended });
+        Input.SetTouches(new Touch { position = to, phase = TouchPhase.Ended });
         EngineHost.Step(Frame);
         Input.SetTouches();
         EngineHost.Step(Frame);

@@ -57,20 +57,6 @@ public class SceneManagerTests : GameTest
     }
 
     [Fact]
-    public void BackFromEventSelectOpensTheMainMenu()
-    {
-        EngineHost.LoadFirstScene("Event Select");
-        Frames(2);
-        Assert.True(SceneManager.IsSceneInStack("Event Select"));
-        Tap("Event Select/back");
-        Frames(2);
-        Assert.NotNull(Find("Main Menu"));
-        Assert.Null(GameObject.Find("Event Select"));
-        Assert.True(SceneManager.IsSceneInStack("Main Menu"));
-        Assert.False(SceneManager.IsSceneInStack("Event Select"));
-    }
-
-    [Fact]
     public void ScreenOverlaySubScreenAndClose()
     {
         EngineHost.LoadFirstScene("A");

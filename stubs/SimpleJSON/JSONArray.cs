@@ -1,6 +1,5 @@
 // Stand-in for SimpleJSON's JSONArray: an ordered list of nodes; foreach yields JSONNode.
 using System.Collections.Generic;
-using System.Text;
 
 namespace SimpleJSON
 {
@@ -36,20 +35,6 @@ namespace SimpleJSON
         public IEnumerator<JSONNode> GetEnumerator()
         {
             return _items.GetEnumerator();
-        }
-
-        public override string ToString()
-        {
-            StringBuilder sb = new StringBuilder("[");
-            for (int i = 0; i < _items.Count; i++)
-            {
-                if (i > 0)
-                {
-                    sb.Append(',');
-                }
-                sb.Append(_items[i].ToString());
-            }
-            return sb.Append(']').ToString();
         }
     }
 }

@@ -9,8 +9,6 @@ public abstract class TKAbstractGestureRecognizer
 	/// </summary>
 	public int zIndex;
 
-	public TKGestureRecognizerState state = TKGestureRecognizerState.Possible;
-
 	/// <summary>
 	/// No boundary means the whole screen.
 	/// </summary>

@@ -3,8 +3,6 @@ using UnityEngine;
 
 public class TKAnyTouchRecognizer : TKAbstractGestureRecognizer
 {
-	private int _touchCount;
-
 	public TKAnyTouchRecognizer(TKRect frame)
 	{
 		boundaryFrame = frame;
@@ -12,14 +10,9 @@ public class TKAnyTouchRecognizer : TKAbstractGestureRecognizer
 
 	internal override void touchBegan(int fingerId, Vector2 position, float time)
 	{
-		_touchCount++;
-		state = TKGestureRecognizerState.Began;
 	}
 
 	internal override void touchEnded(int fingerId, Vector2 position, float time, bool canceled)
 	{
-		_touchCount--;
-		if (_touchCount == 0)
-			state = TKGestureRecognizerState.FailedOrEnded;
 	}
 }

@@ -33,7 +33,6 @@ public class TKSwipeRecognizer : TKAbstractGestureRecognizer
 		_fingerId = fingerId;
 		_startTime = time;
 		startPoint = position;
-		state = TKGestureRecognizerState.Began;
 	}
 
 	internal override void touchEnded(int fingerId, Vector2 position, float time, bool canceled)
@@ -47,13 +46,9 @@ public class TKSwipeRecognizer : TKAbstractGestureRecognizer
 			direction = swipeDirection(position - startPoint);
 
 		if (direction == 0 || (direction & _swipesToDetect) == 0)
-		{
-			state = TKGestureRecognizerState.FailedOrEnded;
 			return;
-		}
 
 		completedSwipeDirection = direction;
-		state = TKGestureRecognizerState.Recognized;
 		if (gestureRecognizedEvent != null)
 			gestureRecognizedEvent(this);
 	}

@@ -292,7 +292,6 @@ namespace UnityEngine
         }
 
         public Vector2 size { get; set; }
-        public Vector2 offset { get; }
     }
 
     public struct RaycastHit2D
@@ -335,7 +334,7 @@ namespace UnityEngine
 
         private static bool Contains(BoxCollider2D box, Vector2 point)
         {
-            Vector3 center = box.transform.position + (Vector3)box.offset;
+            Vector3 center = box.transform.position;
             Vector3 scale = box.transform.lossyScale;
             float halfX = System.Math.Abs(box.size.x * scale.x) * 0.5f;
             float halfY = System.Math.Abs(box.size.y * scale.y) * 0.5f;

@@ -40,7 +40,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.frameCount++;
 
             bool started = true;
             while (started)
@@ -149,7 +148,6 @@ namespace UnityEngine
             Time.deltaTime = 0f;
             Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
-            Time.frameCount = 0;
             Input.Clear();
             Screen.width = 1280;
             Screen.height = 720;

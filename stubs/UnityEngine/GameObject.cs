@@ -79,12 +79,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (GetComponent(req.m_Type0) == null)
                 {
-                    if (t != null && GetComponent(t) == null)
-                    {
-                        AddComponent(t);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             Component c = Attach(componentType);

@@ -25,7 +25,6 @@ namespace UnityEngine
     {
         public int fingerId { get; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 

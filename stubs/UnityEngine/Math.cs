@@ -150,9 +150,9 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        public Vector3 center;
         public Vector3 size;
 
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+        // Only the size is kept: nothing reads the center.
+        public Bounds(Vector3 center, Vector3 size) { this.size = size; }
     }
 }
