@@ -90,7 +90,7 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
             {
                 Animator animator = go.GetComponent<Animator>();
-                if (animator != null && animator.enabled && go.activeInHierarchy && !go.isAsset && !go.destroyed)
+                if (animator != null && animator.enabled && go.activeInHierarchy && !go.isAsset)
                 {
                     animator.Advance(Time.deltaTime);
                 }
