@@ -91,6 +91,7 @@ public class ShopTests : GameTest
         Assert.Equal("Black Hat", Text(Shop + "gear name"));
         Swipe(500, 700);
         Assert.Equal("Black Hat", Text(Shop + "gear name"));
+        Assert.False(Shown("Pro Shop/selected rider"));
         Swipe(1000, 800);
         Assert.Equal("Champion Hat", Text(Shop + "gear name"));
 

@@ -238,6 +238,7 @@ namespace App
 			// don't start if we're supposed to be silent
 			if (FuseBoxxManager.AdActive)
 			{
+				instance._currentPlaylistID = null;
 				return;
 			}
 			// save new playlist ID

@@ -1076,9 +1076,9 @@ namespace GALBEVIA
 				if(skinData != null && skinData != string.Empty)
 				{
 					// Gear and skin ids must not contain commas, since the list is stored joined
-					// by commas. AddRange appends to the lists the constructor already filled, so
-					// the two default skins are loaded again on top of themselves and can appear
-					// twice.
+					// by commas. The saved list holds the two default skins the constructor
+					// added, so it replaces them.
+					skins.Clear();
 					skins.AddRange(skinData.Split(','));
 				}
 					

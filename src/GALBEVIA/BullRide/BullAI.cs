@@ -223,7 +223,7 @@ public class BullAI : BullAnimationController {
         actionBag = new List<int>();
 
         for (int i = 0; i < buckActions.Length; i++) {
-            actionBag.Insert(UnityEngine.Random.Range(0, actionBag.Count), i);
+            actionBag.Insert(UnityEngine.Random.Range(0, actionBag.Count + 1), i);
         }
 
         // Walks through the bag in random steps of trotRateMin..trotRateMax, inserting a trot at
@@ -297,7 +297,7 @@ public class BullAI : BullAnimationController {
             // time.
             StartAnim(currentAction.bullAnim);
             RiderScript.tightFollow = currentAction.tightFollow;
-            OnTimeScale(Time.timeScale);
+            OnTimeScale(Time.timeScale * (_playingOneShot ? _oneShotTimeScale : 1f));
 
             if (_bullAudio.ContainsKey(currentAction.bullAnim)) {
                 AudioClip bullAnimClip = _bullAudio[currentAction.bullAnim];

@@ -169,7 +169,7 @@ namespace GALBEVIA.BullRide {
                 _skeletonAnimation.skeleton.FlipX = _flipped;
                 _skeletonAnimation.skeleton.UpdateWorldTransform();
             }
-            else if (e.Data.Name.StartsWith("fx:")) {
+            else if (e.Data.Name.StartsWith("fx:") && _effectsNames.Contains(e.Data.Name.Substring(3))) {
                 // Drops the 3-character prefix: "fx:name" starts the "name" effect.
                 StartEffectsAnim(e.Data.Name.Substring(3));
             }

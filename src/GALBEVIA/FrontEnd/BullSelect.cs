@@ -400,7 +400,7 @@ namespace GALBEVIA.FrontEnd
             {
                 if(bullEncountered)
                 {
-                    Transform child = GameObject.Find(bullID).transform.Find("Bull Holder/" + bullID);
+                    Transform child = _bullsLayer.Find(bullID + "/Bull Holder/" + bullID);
                     BullIdleAI idle = child.gameObject.GetComponent<BullIdleAI>();
                     // Some bull prefabs keep BullIdleAI on a nested child with the same name.
                     if(idle == null) idle = child.FindChild(bullID).GetComponent<BullIdleAI>();
@@ -536,7 +536,7 @@ namespace GALBEVIA.FrontEnd
             if((!PlayerProfile.gripTutorialComplete && bullID == "angus") || (!PlayerProfile.spurTutorialComplete && bullID == "angus"))
                 matchData.TutorialMatch = true;
 				
-            GameObject bullInstance = GameObject.Find(bullID);
+            GameObject bullInstance = _bullsLayer.Find(bullID).gameObject;
 
             GameObject bull = bullInstance.transform.Find("Bull Holder/" + bullID).gameObject;
             Framework.GetLoadingScreen().DisplayLoadingScreen(bull, _eventData.GetBullName(bullID));

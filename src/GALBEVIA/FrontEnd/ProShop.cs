@@ -208,8 +208,8 @@ namespace GALBEVIA.FrontEnd
 			if(gameObject.activeInHierarchy)
 			{
 				// Only swipes starting on the left half of the screen change the rider, leaving
-				// the right half to the panels there.
-				if(r.startPoint.x < Screen.width*0.5f)
+				// the right half to the panels there; in the item shop (index -1) they do nothing.
+				if(r.startPoint.x < Screen.width*0.5f && _riderSkinIndex != -1)
 				{
 					if(r.completedSwipeDirection == TKSwipeDirection.Left)
 						OnNextRiderSkinClick();

@@ -273,6 +273,7 @@ namespace GALBEVIA.FrontEnd
 			// play a random equip sound
 			int soundIndex = _lastEquipSound;
 			while (soundIndex == _lastEquipSound) soundIndex = Random.Range(0, GearEquipSounds.Length);
+			if (GearEquipSounds.Length > 1) _lastEquipSound = soundIndex;
 			AudioClip clip = GearEquipSounds[soundIndex];
 			App.MusicManager.PlayOneShot(clip, 1f, 1f, null);
 			
