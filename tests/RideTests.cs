@@ -301,9 +301,10 @@ public class RideTests : GameTest, IDisposable
         Assert.False(Popup);
         Assert.Equal("Anchored", RiderState);
         Assert.Equal(0f, Timer);
-        // The stamina pop-up after the buck closes on a click; the bull moves on with time even
-        // while the grip is still held.
-        Until(() => Popup && Text("Tutorial Popup/text").Contains("STAMINA"));
+        // The next pop-up is the stamina one after the buck; it closes on a click and the bull
+        // moves on with time even while the grip is still held.
+        Until(() => Popup);
+        Assert.Contains("STAMINA", Text("Tutorial Popup/text"));
         Hold(KeyCode.G, true);
         Input.SetMouseButton(0, true);
         Frames(1);

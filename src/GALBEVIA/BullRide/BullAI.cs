@@ -223,7 +223,7 @@ public class BullAI : BullAnimationController {
         actionBag = new List<int>();
 
         for (int i = 0; i < buckActions.Length; i++) {
-            actionBag.Insert(UnityEngine.Random.Range(0, actionBag.Count + 1), i);
+            actionBag.Insert(UnityEngine.Random.Range(0, actionBag.Count), i);
         }
 
         // Walks through the bag in random steps of trotRateMin..trotRateMax, inserting a trot at
