@@ -176,8 +176,7 @@ namespace App
 			{
 				return null;
 			}
-			AudioClip clip = (AudioClip)Resources.Load<AudioClip>("Audio/BGMusic/" + songID);
-			return clip;
+			return Resources.Load<AudioClip>("Audio/BGMusic/" + songID);
 		}
 
 		private void PlaySongByID(string songID, float pitch = 1)

@@ -145,13 +145,11 @@ namespace App
             CallBackDelegate onDeactive = null
             )
         {
-            var name = sceneName;
-
             // While a load is in progress the request is queued rather than dropped. It runs after
             // the current load finishes and calls Dequeue.
             if (_isBusy)
             {
-                Enqueue(name, data, onActive, onDeactive, SceneType.SCREEN);
+                Enqueue(sceneName, data, onActive, onDeactive, SceneType.SCREEN);
                 return;
             }
 
@@ -176,7 +174,7 @@ namespace App
 
             // This must run after the stack is emptied, because IECommon sends focus-lost to
             // whatever is on top of the stack.
-            IEScreen(name, data, onActive, onDeactive);
+            IEScreen(sceneName, data, onActive, onDeactive);
         }
 
 
@@ -317,18 +315,16 @@ namespace App
             CallBackDelegate onDeactive = null
             )
         {
-            var name = sceneName;
-
             if (_isBusy)
             {
-                Enqueue(name, data, onActive, onDeactive, SceneType.SUB_SCREEN);
+                Enqueue(sceneName, data, onActive, onDeactive, SceneType.SUB_SCREEN);
                 return;
             }
 
             // Asking for the sub-screen that is already open is a no-op, but the queue is still
             // advanced so that queued commands do not stall. This compares against the GameObject
             // name, not the registered key.
-            if (_currentSubScene != null && string.Compare(name, _currentSubScene.name) == 0)
+            if (_currentSubScene != null && string.Compare(sceneName, _currentSubScene.name) == 0)
             {
                 Dequeue();
                 return;
@@ -345,7 +341,7 @@ namespace App
                 onSubScreenStartChange(sceneName);
             }
 
-            IESubScreen(name, data, onActive, onDeactive);
+            IESubScreen(sceneName, data, onActive, onDeactive);
         }
 
 
@@ -373,22 +369,20 @@ namespace App
             CallBackDelegate onDeactive = null
         )
         {
-            var name = sceneName;
-
             if (_isBusy)
             {
-                Enqueue(name, data, onActive, onDeactive, SceneType.OVERLAY);
+                Enqueue(sceneName, data, onActive, onDeactive, SceneType.OVERLAY);
                 return;
             }
 
             // An overlay that is already in the stack is never loaded a second time. Additive data
             // is passed to the open instance through OnDataAdded. Any other request waits in the
             // queue until that overlay is closed.
-            if (IsOverlayVisible(name))
+            if (IsOverlayVisible(sceneName))
             {
                 if (IsAdditiveOverlay(data))
                 {
-                    var obj = _sceneDict[name];
+                    var obj = _sceneDict[sceneName];
                     var ctrl = obj.GetComponentInChildren<SceneScript>();
 
                     if (ctrl != null)
@@ -400,7 +394,7 @@ namespace App
                 }
                 else
                 {
-                    Enqueue(name, data, onActive, onDeactive, SceneType.OVERLAY);
+                    Enqueue(sceneName, data, onActive, onDeactive, SceneType.OVERLAY);
                 }
 
                 return;
@@ -411,12 +405,12 @@ namespace App
             // Dequeue checks the same condition again each time.
             if (IsExclusiveOverlay(data) && _sceneStack.Count >= 2)
             {
-                Enqueue(name, data, onActive, onDeactive, SceneType.OVERLAY);
+                Enqueue(sceneName, data, onActive, onDeactive, SceneType.OVERLAY);
                 return;
             }
 
             _isBusy = true;
-            IEOverlay(name, data, onActive, onDeactive);
+            IEOverlay(sceneName, data, onActive, onDeactive);
         }
 
 
@@ -460,16 +454,14 @@ namespace App
         /// <param name="sceneName">Scene name.</param>
         public static bool IsSceneActive(string sceneName)
         {
-            var sn = sceneName;
-
             // Checks only the cached objects. A scene that is loading and not yet registered
             // reports false.
-            if (!instance._sceneDict.ContainsKey(sn))
+            if (!instance._sceneDict.ContainsKey(sceneName))
             {
                 return false;
             }
 
-            var obj = instance._sceneDict[sn];
+            var obj = instance._sceneDict[sceneName];
 
             return obj.activeInHierarchy;
         }
@@ -483,11 +475,9 @@ namespace App
         /// <param name="sceneName">Scene name.</param>
         public static bool IsSceneInCommandQueue(string sceneName)
         {
-            var sn = sceneName;
-
             foreach (var item in instance._commandQueue)
             {
-                if (string.Compare(sn, item.sceneName) == 0)
+                if (string.Compare(sceneName, item.sceneName) == 0)
                 {
                     return true;
                 }
@@ -505,9 +495,7 @@ namespace App
         /// <param name="sceneName">Scene name.</param>
         public static bool IsSceneInStack(string sceneName)
         {
-            var sn = sceneName;
-
-            return instance._sceneStack.Contains(sn);
+            return instance._sceneStack.Contains(sceneName);
         }
 
 
@@ -519,10 +507,8 @@ namespace App
         /// <param name="sceneName">Scene name.</param>
         public static bool IsSceneActiveOrInQueue(string sceneName)
         {
-            var sn = sceneName;
-
-            return IsSceneActive(sn) ||
-                IsSceneInCommandQueue(sn);
+            return IsSceneActive(sceneName) ||
+                IsSceneInCommandQueue(sceneName);
         }
 
         /// <summary>
@@ -596,11 +582,9 @@ namespace App
                             return;
                         }
 
-                        var go = root;
+                        _sceneDict.Add(rootSceneName, root);
 
-                        _sceneDict.Add(rootSceneName, go);
-
-                        OnSceneLoad(go);
+                        OnSceneLoad(root);
 
                         // The object is registered before the callback, because the callback reads
                         // it back from the dictionary by name.
@@ -899,8 +883,7 @@ namespace App
             CallBackDelegate onDeactive
             )
         {
-            var i = _sceneStack.Count;
-            IECommon(sn, i, data, onActive, onDeactive, SceneType.OVERLAY);
+            IECommon(sn, _sceneStack.Count, data, onActive, onDeactive, SceneType.OVERLAY);
         }
 
         private void IESubScreen(
@@ -934,7 +917,7 @@ namespace App
             // The scene is closed while it is still on top, then popped. Its controller receives
             // OnHide before the scene below receives OnFocusGained.
             CloseScene(sn);
-            var cpy = _sceneStack.Pop();
+            _sceneStack.Pop();
 
             if (_sceneStack.Count > 0)
             {

@@ -868,8 +868,7 @@ namespace GALBEVIA
 			{
 				// Unlocking replaces any existing progress for that event, so unlocking an event a
 				// second time clears its stored match scores.
-				CareerEventProgress progress = new CareerEventProgress();
-				events[eventID] = progress;
+				events[eventID] = new CareerEventProgress();
 			}
 			
 			public bool IsEventUnlocked(string eventID)
@@ -883,8 +882,7 @@ namespace GALBEVIA
 				// make IsEventUnlocked return true even without calling UnlockEvent.
 				if(!events.ContainsKey(eventID))
 				{
-					CareerEventProgress e = new CareerEventProgress();
-					events[eventID] = e;
+					events[eventID] = new CareerEventProgress();
 				}
 				
 				events[eventID].SetMatchScore(bullID, score);

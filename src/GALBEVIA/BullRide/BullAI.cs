@@ -433,7 +433,7 @@ public class BullAI : BullAnimationController {
                     Debug.Log("ERROR: VFX resource not found - " + vfxName);
                 }
                 else {
-                    GameObject instVFX = Instantiate(prefab, collider.position + new Vector3(0, 0.001f, 0), Quaternion.identity) as GameObject;
+                    Instantiate(prefab, collider.position + new Vector3(0, 0.001f, 0), Quaternion.identity);
                 }
 
             }
@@ -452,7 +452,7 @@ public class BullAI : BullAnimationController {
                     Debug.Log("ERROR: VFX resource not found - " + vfxName);
                 }
                 else {
-                    GameObject instVFX = Instantiate(prefab, collider.position + new Vector3(0, 0.001f, 0), Quaternion.identity) as GameObject;
+                    Instantiate(prefab, collider.position + new Vector3(0, 0.001f, 0), Quaternion.identity);
                 }
             }
         }

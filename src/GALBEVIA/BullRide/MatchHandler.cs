@@ -128,7 +128,7 @@ namespace GALBEVIA.BullRide {
         path += "_GRIP";
       }
 
-      GameObject prefab = Resources.Load<GameObject>(path) as GameObject;
+      GameObject prefab = Resources.Load<GameObject>(path);
       if (prefab == null) {
         Debug.Log("ERROR: Bull resource not found - " + path);
         return false;
@@ -309,7 +309,7 @@ namespace GALBEVIA.BullRide {
       bool showSpurReminder = PlayerProfile.spurTutorialComplete || bullID != "angus";
       bool showGripReminder = PlayerProfile.gripTutorialComplete || bullID != "angus";
       // Reminders show for any bull other than Angus, or once the matching tutorial is finished.
-      hud.GetComponent<HUD>().ShowInputs(showSpurReminder, showGripReminder, true);
+      hud.ShowInputs(showSpurReminder, showGripReminder, true);
 
       // The kiss bull has its own playlist. Every other bull uses the event's playlist.
       string playlist = bullID == "kiss" ? "kiss" : eventID;

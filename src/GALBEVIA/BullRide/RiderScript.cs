@@ -345,7 +345,7 @@ namespace GALBEVIA.BullRide
 			// Find the "Saddle" object within the spawned...
 			// bull game object. If this doesn't exist, the
 			// bull hasn't been instantiated properly.
-			saddle = bull.transform.FindChild("Controller/BoneFollower/Saddle").rigidbody as Rigidbody;
+			saddle = bull.transform.FindChild("Controller/BoneFollower/Saddle").rigidbody;
 			saddleFollower = GameObject.Find("SaddleFollower").rigidbody;
 			
 			

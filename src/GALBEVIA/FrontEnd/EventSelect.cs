@@ -329,21 +329,15 @@ public class EventSelect : SceneScript {
 			//normal state: unlocked, all others
 			if (PlayerProfile.IsEventUnlocked(eventID) || i == 0 || !LOCK_EVENTS) {
 				locked = false;
-				bool showSignNormal = true;
-				bool showSignLocked = false;
-				bool showSignUnlocked = false;
-				signNormal.gameObject.SetActive(showSignNormal);
-				signLocked.gameObject.SetActive(showSignLocked);
-				signUnlocked.gameObject.SetActive(showSignUnlocked);
+				signNormal.gameObject.SetActive(true);
+				signLocked.gameObject.SetActive(false);
+				signUnlocked.gameObject.SetActive(false);
 			}
 			//special unlocked state: this is the first event that can unlocked
 			else if (IsEventUnlockable(i)) {
-				bool showSignNormal = false;
-				bool showSignLocked = false;
-				bool showSignUnlocked = true;
-				signNormal.gameObject.SetActive(showSignNormal);
-				signLocked.gameObject.SetActive(showSignLocked);
-				signUnlocked.gameObject.SetActive(showSignUnlocked);
+				signNormal.gameObject.SetActive(false);
+				signLocked.gameObject.SetActive(false);
+				signUnlocked.gameObject.SetActive(true);
 
 				//cache the index of this event to show button as unlockable
 				if (_unlockEventIndex < 0) {
@@ -352,12 +346,9 @@ public class EventSelect : SceneScript {
 			}
 			//locked state: locked, probably because not enough scores
 			else {
-				bool showSignNormal = false;
-				bool showSignLocked = true;
-				bool showSignUnlocked = false;
-				signNormal.gameObject.SetActive(showSignNormal);
-				signLocked.gameObject.SetActive(showSignLocked);
-				signUnlocked.gameObject.SetActive(showSignUnlocked);
+				signNormal.gameObject.SetActive(false);
+				signLocked.gameObject.SetActive(true);
+				signUnlocked.gameObject.SetActive(false);
 
 				//locked text
 				TextMesh lockedTextMesh = signLocked.Find("rank_requirement").gameObject.GetComponent<TextMesh>();

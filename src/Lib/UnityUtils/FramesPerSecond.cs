@@ -38,8 +38,7 @@ namespace Lib.UnityUtils
             {
                 // display two fractional digits (f2 format)
                 float fps = accum / frames;
-                string format = string.Format("{0:F2} FPS", fps);
-                guiText.text = format;
+                guiText.text = string.Format("{0:F2} FPS", fps);
 
                 // Below 10 is red, below 30 yellow, otherwise green.
                 if (fps < 10)
