@@ -146,10 +146,10 @@ public class UnitySM : MonoBehaviour
 			{
 				currentState.OnLateUpdate();											//	perform any onLateUpdate returns
 			}		
-			string newLink = currentState.ProcessLinks();								//	check to see if we need to change states
-			if(newLink != string.Empty)
+			string newState = currentState.ProcessLinks();								//	check to see if we need to change states
+			if(newState != string.Empty)
 			{
-				SetState(newLink);														//	SetState will not take affect until the next update
+				SetState(newState);														//	SetState will not take affect until the next update
 			}												
 		}
 		// This applies a link result or an earlier SetState within this same LateUpdate. The new

@@ -13,7 +13,7 @@ namespace App
 		private GameObject _anchorGameObj;
 		private AudioSource _musicPlayer;
 		private AudioListener _listener;
-		private AudioSource _sfxHelper;
+		private AudioSource _sfxSource;
 		private AudioSource _flintSource;
 
 		private JSONNode _songJSON;
@@ -47,11 +47,11 @@ namespace App
 		private AudioSource SFXSource
 		{
 			get {
-				if (_sfxHelper == null)
+				if (_sfxSource == null)
 				{
-					_sfxHelper = MusicAnchor.AddComponent<AudioSource>();
+					_sfxSource = MusicAnchor.AddComponent<AudioSource>();
 				}
-				return _sfxHelper;
+				return _sfxSource;
 			}
 		}
 

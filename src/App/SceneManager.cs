@@ -921,8 +921,8 @@ namespace App
 
             if (_sceneStack.Count > 0)
             {
-                var scpy = _sceneStack.Peek();
-                var obj = _sceneDict[scpy];
+                var topSceneName = _sceneStack.Peek();
+                var obj = _sceneDict[topSceneName];
                 var ctrl = obj.GetComponentInChildren<SceneScript>();
 
                 if (ctrl != null)
@@ -935,11 +935,11 @@ namespace App
 
             if (_sceneStack.Count > 0)
             {
-                var scpy = _sceneStack.Peek();
+                var topSceneName = _sceneStack.Peek();
 
                 if (onSceneActivated != null)
                 {
-                    onSceneActivated(scpy);
+                    onSceneActivated(topSceneName);
                 }
             }
 

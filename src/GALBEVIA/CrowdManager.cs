@@ -156,28 +156,28 @@ public class CrowdManager : Lib.Singleton<CrowdManager>
 	private void PlayEmote_internal(string emoteType)
 	{
 		AudioClip emoteClip = null;
-		List<AudioClip> tempArray = null;
+		List<AudioClip> emoteClips = null;
 
-		// Unknown emote types leave tempArray null, and nothing plays.
+		// Unknown emote types leave emoteClips null, and nothing plays.
 		switch(emoteType)
 		{
 			case EMOTE_GASP:
-				tempArray = _gaspEmotes;
+				emoteClips = _gaspEmotes;
 				break;
 			case EMOTE_GOOD:
-				tempArray = _goodEmotes;
+				emoteClips = _goodEmotes;
 				break;
 			case EMOTE_BAD:
-				tempArray = _badEmotes;
+				emoteClips = _badEmotes;
 				break;
 		}
 
-		if(tempArray != null)
+		if(emoteClips != null)
 		{
 			// The int overload excludes the upper bound, so with 3 clips the index is 0 to 2. An
 			// empty list throws here.
-			int randomIndex = Random.Range(0, tempArray.Count);
-			emoteClip = tempArray[randomIndex];
+			int randomIndex = Random.Range(0, emoteClips.Count);
+			emoteClip = emoteClips[randomIndex];
 		}
 
 		// No talking back to the player

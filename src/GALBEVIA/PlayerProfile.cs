@@ -218,41 +218,41 @@ namespace GALBEVIA
 			// Every stat starts at a base of 1, each equipped gear piece adds its own value for
 			// that stat, and the total is capped at 11. For example, a base of 1 plus 4, 3 and 5
 			// would be 13, which is returned as 11.
-			int state = 1;
+			int value = 1;
 				
 			if(_instance._equipped.hat != null && _instance._equipped.hat != string.Empty)
 			{
-				state += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.HATS, _instance._equipped.hat), 
+				value += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.HATS, _instance._equipped.hat), 
 						stat);
 			}
 			if(_instance._equipped.boots != null && _instance._equipped.boots != string.Empty)
 			{
-				state += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.BOOTS, _instance._equipped.boots), 
+				value += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.BOOTS, _instance._equipped.boots), 
 						stat);
 			}
 			if(_instance._equipped.gloves != null && _instance._equipped.gloves != string.Empty)
 			{
-				state += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.GLOVES, _instance._equipped.gloves), 
+				value += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.GLOVES, _instance._equipped.gloves), 
 						stat);
 			}
 			if(_instance._equipped.outfit != null && _instance._equipped.outfit != string.Empty)
 			{
-				state += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.OUTFITS, _instance._equipped.outfit), 
+				value += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.OUTFITS, _instance._equipped.outfit), 
 						stat);
 			}
 			if(_instance._equipped.chaps != null && _instance._equipped.chaps != string.Empty)
 			{
-				state += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.CHAPS, _instance._equipped.chaps), 
+				value += GetStatValue(GearDB.GetGearInfoById(GearDB.Category.CHAPS, _instance._equipped.chaps), 
 						stat);
 			}
 			
-			// cap stat state at 11
-			if(state >= 11)
+			// cap stat value at 11
+			if(value >= 11)
 			{
-				state = 11;
+				value = 11;
 			}
 			
-			return state;
+			return value;
 		}
 		
 		/// <summary>

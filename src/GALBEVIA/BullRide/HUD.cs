@@ -115,11 +115,11 @@ namespace GALBEVIA.BullRide
 					_buttonAnimFuse = 0f;
 				}
 
-				var eOut5 = Interpolate.Ease(Interpolate.EaseType.EaseOutQuint);
+				var ease = Interpolate.Ease(Interpolate.EaseType.EaseOutQuint);
 				// Eases out from BUTTON_Y_START to the target over BUTTON_ANIM_TIME. The elapsed
 				// time is BUTTON_ANIM_TIME minus the fuse.
-				var newAnchorY = eOut5(BUTTON_Y_START, _buttonAnchorYTarget - BUTTON_Y_START, BUTTON_ANIM_TIME - _buttonAnimFuse, BUTTON_ANIM_TIME);
-				var newSpurY = eOut5(BUTTON_Y_START, _buttonSpurYTarget - BUTTON_Y_START, BUTTON_ANIM_TIME - _buttonAnimFuse, BUTTON_ANIM_TIME);
+				var newAnchorY = ease(BUTTON_Y_START, _buttonAnchorYTarget - BUTTON_Y_START, BUTTON_ANIM_TIME - _buttonAnimFuse, BUTTON_ANIM_TIME);
+				var newSpurY = ease(BUTTON_Y_START, _buttonSpurYTarget - BUTTON_Y_START, BUTTON_ANIM_TIME - _buttonAnimFuse, BUTTON_ANIM_TIME);
 
 				_buttonAnchorAlignToScreen.pixelOffset.y = newAnchorY;
 				_buttonSpurAlignToScreen.pixelOffset.y = newSpurY;

@@ -19,7 +19,7 @@ namespace GALBEVIA.BullRide
 		{
 			var hintTable = Resources.Load<TextAsset>("hints");
 			var root = JSON.Parse(hintTable.text);
-			var used = false;
+			var exclusiveFound = false;
 			var totalWeight = 0;
 			var score = PlayerProfile.score;
 			List<Hint> hintPool = new List<Hint>();
@@ -43,7 +43,7 @@ namespace GALBEVIA.BullRide
 					{
 						continue;
 					}
-					if (used)
+					if (exclusiveFound)
 					{
 						if (!hint.exclusive)
 						{
@@ -54,7 +54,7 @@ namespace GALBEVIA.BullRide
 					{
 						if (hint.exclusive)
 						{
-							used = true;
+							exclusiveFound = true;
 							hintPool.Clear();
 							totalWeight = 0;
 						}
@@ -103,7 +103,7 @@ namespace GALBEVIA.BullRide
 					{
 						continue;
 					}
-					if (used)
+					if (exclusiveFound)
 					{
 						if (!hint.exclusive)
 						{
@@ -114,7 +114,7 @@ namespace GALBEVIA.BullRide
 					{
 						if (hint.exclusive)
 						{
-							used = true;
+							exclusiveFound = true;
 							hintPool.Clear();
 							totalWeight = 0;
 						}
@@ -129,14 +129,14 @@ namespace GALBEVIA.BullRide
 
 			// Cumulative draw. With weights 10 and 30, the first hint wins when rand <= 0.25. If
 			// the pool is empty the loop never runs and the hint stays null.
-			var weight0 = 1f / totalWeight;
+			var weightScale = 1f / totalWeight;
 			var rand = UnityEngine.Random.value;
-			var c = 0f;
+			var cumulative = 0f;
 			
 			foreach (var hint in hintPool)
 			{
-				c += hint.weight * weight0;
-				if (rand <= c)
+				cumulative += hint.weight * weightScale;
+				if (rand <= cumulative)
 				{
 					_chosenHint = hint.text;
 					break;

@@ -455,7 +455,7 @@ namespace GALBEVIA.BullRide {
     /// percent.
     /// </summary>
     private void UpdateAchievementProgress() {
-      int roundThreeScore = _matchData.round1Data.riderPoints + _matchData.round2Data.riderPoints + _matchData.round3Data.riderPoints;
+      int matchScore = _matchData.round1Data.riderPoints + _matchData.round2Data.riderPoints + _matchData.round3Data.riderPoints;
 
       // milestone achievements
       if (_matchData.priorScore <= 0 && _matchData.eventData.GetBullIndexByID(_matchData.bullID) == _matchData.eventData.GetMatchBulls().Count - 1) {
@@ -492,7 +492,7 @@ namespace GALBEVIA.BullRide {
       }
 
       // perfect match achievements
-      if (roundThreeScore >= 30000 && _matchData.priorScore < 30000) {
+      if (matchScore >= 30000 && _matchData.priorScore < 30000) {
         int perfectMatchCount = PlayerProfile.GetPerfectMatchCount();
         if (perfectMatchCount >= 1) {
           App.GamerManager.ReportAchievementProgress("com.garretix.galbevia.ach_8", 100d);
@@ -509,13 +509,13 @@ namespace GALBEVIA.BullRide {
       }
 
       // "clean sweep event" achievements
-      if (_matchData.eventID == "rock_bar" && _matchData.bullID == "mississippi" && roundThreeScore >= 30000) {
+      if (_matchData.eventID == "rock_bar" && _matchData.bullID == "mississippi" && matchScore >= 30000) {
         App.GamerManager.ReportAchievementProgress("com.garretix.galbevia.ach_20", 100);
       }
-      if (_matchData.eventID == "iron_cowboy" && _matchData.bullID == "astroid" && roundThreeScore >= 30000) {
+      if (_matchData.eventID == "iron_cowboy" && _matchData.bullID == "astroid" && matchScore >= 30000) {
         App.GamerManager.ReportAchievementProgress("com.garretix.galbevia.ach_23", 100);
       }
-      if (_matchData.eventID == "world_finals" && _matchData.bullID == "bushwacker" && roundThreeScore >= 30000) {
+      if (_matchData.eventID == "world_finals" && _matchData.bullID == "bushwacker" && matchScore >= 30000) {
         App.GamerManager.ReportAchievementProgress("com.garretix.galbevia.ach_26", 100);
       }
 

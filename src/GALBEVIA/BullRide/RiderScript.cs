@@ -663,10 +663,10 @@ namespace GALBEVIA.BullRide
 			anim.runtimeAnimatorController = anController;
 			
 			
-			GameObject riderRoot = GameObject.Find("Character_InGame/Rider_Root/Rider_Body");
-			if (riderRoot != null) {				
+			GameObject riderBody = GameObject.Find("Character_InGame/Rider_Root/Rider_Body");
+			if (riderBody != null) {				
 				_riderSFX = new GameObject("riderSFX");
-				_riderSFX.transform.parent = riderRoot.transform;
+				_riderSFX.transform.parent = riderBody.transform;
 				_riderSFX.transform.localPosition = Vector3.zero;
 				_riderSFX.transform.localScale = Vector3.one;
 				
@@ -842,14 +842,14 @@ namespace GALBEVIA.BullRide
 			
 			if (spurFXPrefab_Left && spurFXPrefab_Right)
 			{
-				GameObject lefties = GameObject.Find("Character_InGame/Rider_Root/Rider_Body/Rider_LeftThigh/Rider_LeftFoot/SpurFX");
-				GameObject spurParticles = Instantiate(spurFXPrefab_Left, lefties.transform.position + new Vector3(0.0f,0.0f,-1.0f), Quaternion.identity) as GameObject;
-				spurParticles.transform.parent = lefties.transform;
+				GameObject spurFX = GameObject.Find("Character_InGame/Rider_Root/Rider_Body/Rider_LeftThigh/Rider_LeftFoot/SpurFX");
+				GameObject spurParticles = Instantiate(spurFXPrefab_Left, spurFX.transform.position + new Vector3(0.0f,0.0f,-1.0f), Quaternion.identity) as GameObject;
+				spurParticles.transform.parent = spurFX.transform;
 				Destroy(spurParticles, 1.0f);
 				
-				lefties = GameObject.Find("Character_InGame/Rider_Root/Rider_Body/Rider_RightThigh/Rider_RightFoot/SpurFX");
-				spurParticles = Instantiate(spurFXPrefab_Right, lefties.transform.position + new Vector3(0.0f,0.0f,-1.0f), Quaternion.identity) as GameObject;
-				spurParticles.transform.parent = lefties.transform;
+				spurFX = GameObject.Find("Character_InGame/Rider_Root/Rider_Body/Rider_RightThigh/Rider_RightFoot/SpurFX");
+				spurParticles = Instantiate(spurFXPrefab_Right, spurFX.transform.position + new Vector3(0.0f,0.0f,-1.0f), Quaternion.identity) as GameObject;
+				spurParticles.transform.parent = spurFX.transform;
 				Destroy(spurParticles, 1.0f);
 				
 				App.MusicManager.PlayOneShot(_spurAudio, 0.5f);

@@ -106,9 +106,9 @@ namespace GALBEVIA.FrontEnd
 			
             // Load required prefabs
             GameObject groundTilePrefab = (GameObject)Resources.Load("Bull Select Env/Arena Ground", typeof(GameObject));
-            GameObject backgroundTilePrefab = (GameObject)Instantiate(Resources.Load("Bull Select Env/Arena BG Tile", typeof(GameObject)));
+            GameObject backgroundTileInstance = (GameObject)Instantiate(Resources.Load("Bull Select Env/Arena BG Tile", typeof(GameObject)));
             float groundTileWidth = groundTilePrefab.transform.Find("Ground Tile").gameObject.GetComponent<SpriteRenderer>().bounds.size.x;
-            _backgroundTile = backgroundTilePrefab.transform;
+            _backgroundTile = backgroundTileInstance.transform;
             _backgroundTile.parent = transform.Find("Background Tile");
 
             // Get important data
@@ -118,8 +118,8 @@ namespace GALBEVIA.FrontEnd
             _bullsLayer = transform.Find("Bulls Layer");
 
             Vector3 instancePos = new Vector3();
-            Vector3 layerOnePos = new Vector3();
-            Vector3 layerTwoPos = new Vector3();
+            Vector3 namesLayerPos = new Vector3();
+            Vector3 descriptionsLayerPos = new Vector3();
             // Becomes true once a bull without a score is met; every later bull is built in its
             // locked look.
             bool bullEncountered = false;
@@ -155,19 +155,19 @@ namespace GALBEVIA.FrontEnd
                 }
 
                 // Instance names layer
-                GameObject groundDecorInstance = (GameObject)Instantiate(namesLayerTemplate, layerOnePos, Quaternion.identity);
-                groundDecorInstance.name = bullID;
+                GameObject nameInstance = (GameObject)Instantiate(namesLayerTemplate, namesLayerPos, Quaternion.identity);
+                nameInstance.name = bullID;
                 string bullName = _eventData.GetBullName(bullID);
-                groundDecorInstance.transform.Find("name").gameObject.GetComponent<TextMesh>().text = bullName;
-                groundDecorInstance.transform.Find("name_shadow").gameObject.GetComponent<TextMesh>().text = bullName;
+                nameInstance.transform.Find("name").gameObject.GetComponent<TextMesh>().text = bullName;
+                nameInstance.transform.Find("name_shadow").gameObject.GetComponent<TextMesh>().text = bullName;
                 
-                groundDecorInstance.transform.parent = _namesLayer;
+                nameInstance.transform.parent = _namesLayer;
                 // Names are spaced 1.5 tile widths apart, matching the 1.5x pan in PanTo so each
                 // name lines up with its bull.
-                layerOnePos += new Vector3(groundTileWidth * NAMES_LAYER_SPEED, 0, 0);
+                namesLayerPos += new Vector3(groundTileWidth * NAMES_LAYER_SPEED, 0, 0);
 
                 // Instance descriptions layer
-                GameObject descriptionInstance = (GameObject)Instantiate(descriptionsLayerTemplate, layerTwoPos, Quaternion.identity);
+                GameObject descriptionInstance = (GameObject)Instantiate(descriptionsLayerTemplate, descriptionsLayerPos, Quaternion.identity);
                 descriptionInstance.name = bullID;
                 Transform prizeLabel = descriptionInstance.transform.Find("grand_prize");
 
@@ -176,7 +176,7 @@ namespace GALBEVIA.FrontEnd
                     // Turn off spotlight under ground tile
                     groundTileInstance.transform.Find("Lighting").gameObject.SetActive(false);
                     // Turn off name and shadow
-                    groundDecorInstance.SetActive(false);
+                    nameInstance.SetActive(false);
                     // Hide description, prize and bull score
                     descriptionInstance.transform.Find("description").gameObject.SetActive(false);
                     prizeLabel.gameObject.SetActive(false);
@@ -221,7 +221,7 @@ namespace GALBEVIA.FrontEnd
                 descriptionInstance.transform.parent = _descriptionsLayer;
                 // Descriptions are spaced two tile widths apart, the same factor of 2 used when
                 // panning.
-                layerTwoPos += new Vector3(groundTileWidth * 2, 0, 0);
+                descriptionsLayerPos += new Vector3(groundTileWidth * 2, 0, 0);
             }
             Destroy(namesLayerTemplate);
             Destroy(descriptionsLayerTemplate);
@@ -232,7 +232,7 @@ namespace GALBEVIA.FrontEnd
             // scale 40 and a shift of 15.
             _backgroundTile.localScale = new Vector3(instancePos.x, _backgroundTile.localScale.y, _backgroundTile.localScale.z);
             _backgroundTile.localPosition = new Vector3(_backgroundTile.localPosition.x + (instancePos.x - groundTileWidth) * 0.5f, _backgroundTile.localPosition.y, _backgroundTile.localPosition.z);
-            MeshRenderer meshRend = backgroundTilePrefab.GetComponent<MeshRenderer>();
+            MeshRenderer meshRend = backgroundTileInstance.GetComponent<MeshRenderer>();
             // The texture repeats in proportion to the stretch so it tiles rather than smears.
             meshRend.material.mainTextureScale = new Vector2(_backgroundTile.localScale.x / originalWidth, meshRend.material.mainTextureScale.y);
         }
@@ -536,9 +536,9 @@ namespace GALBEVIA.FrontEnd
             if((!PlayerProfile.gripTutorialComplete && bullID == "angus") || (!PlayerProfile.spurTutorialComplete && bullID == "angus"))
                 matchData.TutorialMatch = true;
 				
-            GameObject bullInstance = _bullsLayer.Find(bullID).gameObject;
+            GameObject groundTile = _bullsLayer.Find(bullID).gameObject;
 
-            GameObject bull = bullInstance.transform.Find("Bull Holder/" + bullID).gameObject;
+            GameObject bull = groundTile.transform.Find("Bull Holder/" + bullID).gameObject;
             Framework.GetLoadingScreen().DisplayLoadingScreen(bull, _eventData.GetBullName(bullID));
 
             // Ride records and the analytics event are keyed by bull and difficulty together, for

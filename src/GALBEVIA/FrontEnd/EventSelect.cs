@@ -659,10 +659,10 @@ public class EventSelect : SceneScript {
 		return (string)_eventData["events"].AsArray[index]["description"];
 	}
 	private int GetEventTotalPointsByIndex(int index) {
-		JSONNode events = _eventData["events"].AsArray[index];
+		JSONNode eventNode = _eventData["events"].AsArray[index];
 		// Each match is worth at most 300 points, so an event with 4 matches shows a total of
 		// 1200.
-		return events["matches"].Count * 300;
+		return eventNode["matches"].Count * 300;
 	}
 	private int GetEventUnlockScoreByIndex(int index) {
 		return _eventData["events"].AsArray[index]["unlockScore"].AsInt;
