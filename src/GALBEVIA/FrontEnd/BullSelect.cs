@@ -22,7 +22,7 @@ namespace GALBEVIA.FrontEnd
         public static bool LOCK_BULLS = true;
         const float PAN_TIME = 0.65f;
         const float NAMES_LAYER_SPEED = 1.5f;
-        const float DESCRIPTIONS_LAYER_SPEED = 2.0f; // not used, but this ratio is the same as the foreground tile to the names layer.
+        const float DESCRIPTIONS_LAYER_SPEED = 2.0f; // this ratio is the same as the foreground tile to the names layer.
         const float BACKGROUND_TILE_SPEED = 0.6f;
         /// <summary>
         /// Event id whose unlock prompt Start shows once; Start clears it so the prompt does not
@@ -221,7 +221,7 @@ namespace GALBEVIA.FrontEnd
                 descriptionInstance.transform.parent = _descriptionsLayer;
                 // Descriptions are spaced two tile widths apart, the same factor of 2 used when
                 // panning.
-                descriptionsLayerPos += new Vector3(groundTileWidth * 2, 0, 0);
+                descriptionsLayerPos += new Vector3(groundTileWidth * DESCRIPTIONS_LAYER_SPEED, 0, 0);
             }
             Destroy(namesLayerTemplate);
             Destroy(descriptionsLayerTemplate);
@@ -490,7 +490,7 @@ namespace GALBEVIA.FrontEnd
             _namesLayerTargetX = _namesLayerStartX - (targetBull.position.x - currentBull.position.x) * NAMES_LAYER_SPEED;
 
             _descriptionsLayerStartX = _descriptionsLayer.position.x;
-            _descriptionsLayerTargetX = _descriptionsLayerStartX - (targetBull.position.x - currentBull.position.x) * 2;
+            _descriptionsLayerTargetX = _descriptionsLayerStartX - (targetBull.position.x - currentBull.position.x) * DESCRIPTIONS_LAYER_SPEED;
 
             _backgroundTileStartX = _backgroundTile.position.x;
             _backgroundTileTargetX = _backgroundTileStartX - (targetBull.position.x - currentBull.position.x) * BACKGROUND_TILE_SPEED;

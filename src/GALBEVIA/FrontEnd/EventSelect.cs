@@ -841,8 +841,8 @@ public class EventSelectFlintWorldSpotlight : MonoBehaviour {
     	}
 
     	//_angle starts where the resulting rotation is zero
-    	_angle = Mathf.Asin(-0.72727275f);
-    	_angle *= 57.29578f; //convert from radian to degree
+    	_angle = Mathf.Asin(-MIN_ANGLE / (MAX_ANGLE - MIN_ANGLE));
+    	_angle *= Mathf.Rad2Deg; //convert from radian to degree
     }
 
     void Update () {
