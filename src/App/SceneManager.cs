@@ -89,7 +89,7 @@ namespace App
         }
 
         /// <summary>
-        /// The shown code never creates or reads this type.
+        /// Nothing creates or reads this type.
         /// </summary>
         private class CallbackData
         {
@@ -1102,7 +1102,7 @@ namespace App
 
         public SceneManager()
         {
-            // Asynchronous loading is always used. There is no shown setter outside this class.
+            // Asynchronous loading is always used.
             useAsyncLoad = true;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Spine runtime's AtlasPage: only named by the first commit's TextureLoader (no atlas loading here).
+// Stand-in for the Spine runtime's AtlasPage: only named by TextureLoader (no atlas loading here).
 namespace Spine {
     public class AtlasPage {
     }

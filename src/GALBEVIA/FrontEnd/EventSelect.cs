@@ -818,7 +818,7 @@ public class EventSelectBrazilFlag : SpriteFlipbook {
     	if (frames.Length > 0) {
 			// Same rule as the other venue decorations: a locked venue is tinted away from white,
 			// and the flipbook then holds its first frame.
-			if ((frames[0].color.r == 1) && (frames[0].color.g == 1) && (frames[0].color.b == 1)) { //per-flag
+			if ((frames[0].color.r == 1) && (frames[0].color.g == 1) && (frames[0].color.b == 1)) {
 				//base behavior
 	       		base.Update();
 			}
@@ -849,7 +849,7 @@ public class EventSelectFlintWorldSpotlight : MonoBehaviour {
     	if (_spriteRenderer != null) {
 			// Venues of locked events are tinted LOCKED_COLOR by EventSelect, so the swing only
 			// runs while the sprite is pure white, meaning the venue is unlocked.
-			if ((_spriteRenderer.color.r == 1) && (_spriteRenderer.color.g == 1) && (_spriteRenderer.color.b == 1)) { //per-pick flag
+			if ((_spriteRenderer.color.r == 1) && (_spriteRenderer.color.g == 1) && (_spriteRenderer.color.b == 1)) {
 				_angle = _angle + ANGULAR_VELOCITY * Time.deltaTime;
 				// Wrapping at 360 keeps _angle small, so float precision does not wear down over a
 				// long session.
@@ -893,7 +893,7 @@ public class EventSelectIronCowboyLights : MonoBehaviour {
     void Update () {
     	if (_spriteRenderer0 != null) {
 			// Flickering is frozen while the venue carries the locked tint.
-			if ((_spriteRenderer0.color.r == 1) && (_spriteRenderer0.color.g == 1) && (_spriteRenderer0.color.b == 1)) { //per-pick flag
+			if ((_spriteRenderer0.color.r == 1) && (_spriteRenderer0.color.g == 1) && (_spriteRenderer0.color.b == 1)) {
 				_fuse -= Time.deltaTime;
 				if (_fuse <= 0) {
 					// Each toggle waits a random time between 0.01 and 0.4 seconds.

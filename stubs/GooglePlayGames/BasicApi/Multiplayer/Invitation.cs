@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games' Invitation: only named by the first commit's InvitationReceivedDelegate.
+// Stand-in for Google Play Games' Invitation: only named by InvitationReceivedDelegate.
 namespace GooglePlayGames.BasicApi.Multiplayer {
     public class Invitation {
     }

@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games' TurnBasedMatch: only named by the first commit's MatchDelegate.
+// Stand-in for Google Play Games' TurnBasedMatch: only named by MatchDelegate.
 namespace GooglePlayGames.BasicApi.Multiplayer {
     public class TurnBasedMatch {
     }
