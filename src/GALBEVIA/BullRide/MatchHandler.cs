@@ -101,7 +101,7 @@ namespace GALBEVIA.BullRide {
       PauseMenu.PauseMenuQuitEvent += OnPauseQuit;
 
       // Preload Flint bull ride Intro VO (event's 1st match)
-      if (round == 1 && bullID != "angus" && bullID != "angus") {
+      if (round == 1 && bullID != "angus") {
         string voClipName = App.MusicManager.GetRandomPlaylistTrack("flint_eventIntros");
         _matchIntroAudio = App.MusicManager.PreloadClip("matchIntro", "Audio/Flint/" + voClipName);
       }
